@@ -1430,12 +1430,6 @@ namespace Microsoft.SystemsManagementServer.Automation
 		Advanced = 1,
 		Device = 2
 	}
-	public enum CollectionLimitingTypes
-	{
-		NoLimit = 0,
-		LimitToCollection = 1,
-		Prompt = 2
-	}
 	public enum CollectionRefreshTypes
 	{
 		Manual = 1,
@@ -1536,25 +1530,103 @@ namespace Microsoft.SystemsManagementServer.Automation
 		PlatformDependent = 2
 	}
 
-	public enum QueryObjectTypes
-	{
-		Unspecified = 0,
-		Advertisement = 1,
-		Package = 2,
-		Program = 3,
-		Site = 4,
-		SoftwareMeteringRule = 5,
-		SoftwareProductCompliance = 6,
-		SystemResource = 7,
-		UserGroupResource = 8,
-		UserResource = 9
-	}
-
 	public enum RemoteAssistanceAccessLevels
 	{
 		None =         	0,
 		RemoteViewing =	1,
 		FullControl = 	2
+	}
+	public enum RemoteControlAccessLevels
+	{
+		None = 0,
+		Limited = 1,
+		Full = 2
+	}
+	public enum RemoteDPOptions
+	{
+		RunFromDistributionPoint = 0,
+		DownloadFromDistributionPoint = 1,
+		DoNotRun = 2
+	}
+	public enum SecurityModes
+	{
+		Standard = 0,
+		Advanced = 1
+	}
+	public enum SecurityObjectKeys
+	{
+		Collections = 1,
+		Packages = 2,
+		Advertisements = 3,
+		StatusMessages = 4,
+		Sites = 6,
+		Queries = 7,
+		Reports = 8,
+		MeteringRules = 9,
+		SoftwareUpdates = 10
+	}
+	public enum SiteStatusValues
+	{
+		Active = 1,
+		Pending = 2,
+		Failed = 3,
+		Deleted = 4,
+		Upgrade = 5
+	}
+	public enum SiteSystemTypes
+	{
+		WindowsNTServer = 0,
+		WindowsNTShare = 1,
+		NetWareServer = 2,
+		File = 3
+	}
+	public enum SiteTypes
+	{
+		SecondarySite = 1,
+		PrimarySite = 2
+	}
+	public enum StatusReportingLevels
+	{
+		None = 0,
+		ErrorMilestones = 1,
+		ErrorAndWarningMilestones = 2,
+		AllMilestones = 3,
+		AllMilestonesAndAllDetails = 4
+	}
+	public enum TransferProtocols
+	{
+		HTTP = 0,
+		HTTPS = 1
+	}
+	public enum UserRequirementsFlags
+	{
+		RunWhetherLoggedOnOrOff = 0,
+		OnlyRunWhenUserLoggedOn = 1,
+		OnlyRunWhenUserLoggedOff = 2
+	}
+	public enum VisualIndicatorTypes
+	{
+		None = 0,
+		IconOnTaskbar = 1,
+		Desktop = 2
+	}
+	public enum WeekDays
+	{
+		Sunday = 1,
+		Monday = 2,
+		Tuesday = 3,
+		Wednesday = 4,
+		Thursday = 5,
+		Friday = 6,
+		Saturday = 7
+	}
+	public enum WeekOrders
+	{
+		Last = 0,
+		First = 1,
+		Second = 2,
+		Third = 3,
+		Fourth = 4
 	}
 }
 

@@ -1,0 +1,190 @@
+/*
+ * STAND-IN: the site server's own provider rules, played over the in-memory repository. It keys
+ * and stamps what the library puts, keeps each session's pending copy of the site control items
+ * (SMS_SCI_*) until CommitSCF, and answers the provider's methods. It does no systems management.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace System.Management
+{
+	internal static class Provider
+	{
+		/// <summary>A pending change of one site control item in one session; Item null deletes it.</summary>
+		private class Change
+		{
+			public string Namespace;
+			public string SiteCode;
+			public string Identity;
+			public ManagementBaseObject Item;
+		}
+
+		private static Dictionary<string, List<Change>> s_oSessions = new Dictionary<string, List<Change>>();
+		private static int s_iNextId = 0;
+
+		/// <summary>The provider runs on this machine.</summary>
+		public static void Seeded(Repository oRepository)
+		{
+			foreach (ManagementBaseObject oLocation in oRepository.Namespaces["root\\sms"])
+				if (oLocation.m_oClass.IsA("SMS_ProviderLocation"))
+					oLocation.SetPropertyValue("Machine", Environment.MachineName);
+		}
+
+		private static bool InSession(ManagementBaseObject oObject, string sSession)
+		{
+			return sSession != null && s_oSessions.ContainsKey(sSession) && oObject.m_oClass.Name.StartsWith("SMS_SCI_", StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>The instances of a namespace as a session sees them: committed, then its pending changes.</summary>
+		public static List<ManagementBaseObject> View(Repository oRepository, string sNamespace, string sSession)
+		{
+			List<ManagementBaseObject> oView = oRepository.Namespaces[sNamespace];
+			List<Change> oChanges;
+			if (sSession == null || !s_oSessions.TryGetValue(sSession, out oChanges) || oChanges.Count == 0)
+				return oView;
+			oView = new List<ManagementBaseObject>(oView);
+			foreach (Change oChange in oChanges)
+				if (oChange.Namespace == sNamespace)
+					Apply(oView, oChange);
+			return oView;
+		}
+
+		private static void Apply(List<ManagementBaseObject> oInstances, Change oChange)
+		{
+			oInstances.RemoveAll(o => Repository.Identity(o) == oChange.Identity);
+			if (oChange.Item != null)
+				oInstances.Add(oChange.Item);
+		}
+
+		/// <summary>The instances of a class (and the classes derived from it) a query sees.</summary>
+		public static List<ManagementBaseObject> Instances(Repository oRepository, string sNamespace, string sClassName, string sSession)
+		{
+			ClassDef oClass = oRepository.Class(sClassName);
+			return View(oRepository, sNamespace, sSession).FindAll(o => o.m_oClass.IsA(oClass.Name));
+		}
+
+		private static string SiteCode(string sNamespace)
+		{
+			int iSite = sNamespace.LastIndexOf("site_", StringComparison.OrdinalIgnoreCase);
+			return iSite < 0 ? "" : sNamespace.Substring(iSite + 5).ToUpperInvariant();
+		}
+
+		private static bool IsUnset(object oValue)
+		{
+			return oValue == null || "".Equals(oValue) || (!(oValue is string) && !(oValue is bool) && Convert.ToDecimal(oValue) == 0);
+		}
+
+		/// <summary>A new string id: the site code and five hex digits, never given before.</summary>
+		private static string NewId(Repository oRepository, string sNamespace)
+		{
+			return SiteCode(sNamespace) + (++s_iNextId).ToString("X5");
+		}
+
+		/// <summary>Keys and stamps what the server sets on a Put.</summary>
+		public static void BeforePut(Repository oRepository, string sNamespace, ManagementBaseObject oObject, string sSession)
+		{
+			ClassDef oClass = oObject.m_oClass;
+			bool bNew = oRepository.Find(View(oRepository, sNamespace, sSession), Repository.Identity(oObject)) == null;
+			if (oClass.Generated != null && IsUnset(oObject.GetPropertyValue(oClass.Generated)))
+			{
+				bNew = true;
+				if (oClass.Property(oClass.Generated).Type == "string")
+					oObject.SetPropertyValue(oClass.Generated, NewId(oRepository, sNamespace));
+				else
+				{
+					decimal dMax = 0;
+					foreach (ManagementBaseObject oOther in oRepository.Namespaces[sNamespace])
+						if (oOther.m_oClass.IsA(oClass.Name))
+							dMax = Math.Max(dMax, Convert.ToDecimal(oOther.GetPropertyValue(oClass.Generated) ?? 0));
+					oObject.SetPropertyValue(oClass.Generated, dMax + 1);
+				}
+			}
+			if (bNew)
+				foreach (string sStamp in oClass.Stamped)
+					if (oObject.GetPropertyValue(sStamp) == null)
+						oObject.SetPropertyValue(sStamp, Now());
+			if (oClass.Props.ContainsKey("SecurityKey") && IsUnset(oObject.GetPropertyValue("SecurityKey")))
+				oObject.SetPropertyValue("SecurityKey", NewId(oRepository, sNamespace));
+			if (oClass.IsA("SMS_Collection"))
+				oObject.SetPropertyValue("MemberClassName", "SMS_CM_RES_COLL_" + oObject.GetPropertyValue("CollectionID"));
+		}
+
+		/// <summary>This moment as a DMTF datetime.</summary>
+		public static string Now()
+		{
+			return DateTime.UtcNow.ToString("yyyyMMddHHmmss.ffffff", CultureInfo.InvariantCulture) + "+000";
+		}
+
+		/// <summary>Stores a put object: a site control item put in a session waits in that session.</summary>
+		public static void Store(Repository oRepository, string sNamespace, ManagementBaseObject oObject, string sSession)
+		{
+			Change oChange = new Change();
+			oChange.Namespace = sNamespace;
+			oChange.Identity = Repository.Identity(oObject);
+			oChange.Item = oObject;
+			Record(oRepository, oChange, sSession);
+		}
+
+		public static void Remove(Repository oRepository, string sNamespace, ManagementBaseObject oObject, string sSession)
+		{
+			Change oChange = new Change();
+			oChange.Namespace = sNamespace;
+			oChange.Identity = Repository.Identity(oObject);
+			oChange.SiteCode = oObject.m_oClass.Props.ContainsKey("SiteCode") ? oObject.GetPropertyValue("SiteCode") as string : null;
+			Record(oRepository, oChange, InSession(oObject, sSession) ? sSession : null);
+		}
+
+		private static void Record(Repository oRepository, Change oChange, string sSession)
+		{
+			ManagementBaseObject oObject = oChange.Item;
+			if (oObject != null && oObject.m_oClass.Props.ContainsKey("SiteCode"))
+				oChange.SiteCode = oObject.GetPropertyValue("SiteCode") as string;
+			if (oObject != null && !InSession(oObject, sSession))
+				sSession = null;
+			if (sSession != null)
+				s_oSessions[sSession].Add(oChange);
+			else
+				Apply(oRepository.Namespaces[oChange.Namespace], oChange);
+		}
+
+		/// <summary>Runs a class method (oInstance null) or an instance method.</summary>
+		public static ManagementBaseObject Invoke(string sNamespace, string sClassName, ManagementObject oInstance, string sMethod, ManagementBaseObject oIn, ManagementNamedValueCollection oContext)
+		{
+			Repository oRepository = Repository.Instance;
+			lock (oRepository.Lock)
+			{
+				ClassDef oClass = oRepository.Class(sClassName);
+				if (!oClass.Methods.ContainsKey(sMethod))
+					throw new ManagementException("Invalid method " + sMethod + " of " + sClassName);
+				ManagementBaseObject oOut = oRepository.Parameters(oClass.Methods[sMethod], "out");
+				string sSession = oContext == null ? null : oContext.SessionHandle;
+				string sSiteCode = oIn != null && oIn.m_oClass.Props.ContainsKey("SiteCode") ? (string)oIn.GetPropertyValue("SiteCode") : null;
+				switch (sMethod)
+				{
+					case "GetSessionHandle":
+						string sHandle = "{" + Guid.NewGuid().ToString().ToUpperInvariant() + "}";
+						s_oSessions[sHandle] = new List<Change>();
+						oOut.SetPropertyValue("SessionHandle", sHandle);
+						break;
+					case "ReleaseSessionHandle":
+						string sReleased = oIn.GetPropertyValue("SessionHandle") as string;
+						if (sReleased != null)
+							s_oSessions.Remove(sReleased);
+						break;
+					case "RefreshSCF":
+					case "CommitSCF":
+						List<Change> oChanges;
+						if (sSession == null || !s_oSessions.TryGetValue(sSession, out oChanges))
+							break;
+						foreach (Change oChange in oChanges)
+							if (sMethod == "CommitSCF" && string.Equals(oChange.SiteCode, sSiteCode, StringComparison.OrdinalIgnoreCase))
+								Apply(oRepository.Namespaces[oChange.Namespace], oChange);
+						oChanges.RemoveAll(o => string.Equals(o.SiteCode, sSiteCode, StringComparison.OrdinalIgnoreCase));
+						break;
+				}
+				return oOut;
+			}
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using Microsoft.SystemsManagementServer.Automation;
+using Xunit;
+
+namespace Automation.Tests
+{
+	public class SupportedPlatformTests
+	{
+		[Fact]
+		public void ReadyMadeRecordHoldsItsFields()
+		{
+			SMSSupportedPlatform oPlatform = SMSSupportedPlatform.x86WinNT;
+			Assert.Equal("Win NT", oPlatform.Name);
+			Assert.Equal("I386", oPlatform.Platform);
+			Assert.Equal("0.00.0000.0", oPlatform.MinVersion);
+			Assert.Equal("99.99.9999.9999", oPlatform.MaxVersion);
+		}
+
+		[Fact]
+		public void ContainsMatchesByValueAndRemoveByIdentity()
+		{
+			SMSSupportedPlatformCollection cPlatforms = new SMSSupportedPlatformCollection();
+			SMSSupportedPlatform oAdded = SMSSupportedPlatform.AllWin95;
+			cPlatforms.Add(oAdded);
+
+			Assert.True(cPlatforms.Contains(new SMSSupportedPlatform(oAdded.MaxVersion.ToUpper(), oAdded.MinVersion, oAdded.Name.ToLower(), oAdded.Platform.ToLower())));
+			Assert.False(cPlatforms.Contains(SMSSupportedPlatform.AllWin98));
+
+			cPlatforms.Remove(SMSSupportedPlatform.AllWin95);
+			Assert.Equal(1, cPlatforms.Count);
+			cPlatforms.Remove(oAdded);
+			Assert.Equal(0, cPlatforms.Count);
+		}
+	}
+}
