@@ -526,6 +526,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			MSIProductID = (string)oProgram.GetPropertyValue("MSIProductID");
 			ApplicationHierarchy = (string)oProgram.GetPropertyValue("ApplicationHierarchy");
 			DeviceFlags = System.Convert.ToInt32(oProgram.GetPropertyValue("DeviceFlags"));
+			ISVData = (byte[])oProgram.GetPropertyValue("ISVData");
+			ISVDataSize = System.Convert.ToInt32(oProgram.GetPropertyValue("ISVDataSize"));
 			string sDependentProgram = (string)oProgram.GetPropertyValue("DependentProgram");
 			if(sDependentProgram == null || sDependentProgram.Length == 0)
 				DependentProgram = null;
@@ -575,6 +577,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oProgram.SetPropertyValue("Comment",Comment);
 			oProgram.SetPropertyValue("Description",Description);
 			oProgram.SetPropertyValue("DeviceFlags",DeviceFlags);
+			oProgram.SetPropertyValue("ISVData",ISVData);
+			oProgram.SetPropertyValue("ISVDataSize",ISVDataSize);
 			oProgram.SetPropertyValue("DiskSpaceReq",DiskSpaceReq);
 			oProgram.SetPropertyValue("DriveLetter",DriveLetter);
 			oProgram.SetPropertyValue("Duration",Duration);

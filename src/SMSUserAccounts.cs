@@ -184,6 +184,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		{
 			m_oProvider = oPackage.Provider;
 			m_oPackage = oPackage;
+			m_sAccount = sAccount;
 			m_eType = eType;
 			m_eRights = eRights;
 			string sNALPath = GetNALPathForAccount(sAccount,m_eType);

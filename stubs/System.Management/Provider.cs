@@ -133,6 +133,10 @@ namespace System.Management
 			oChange.Identity = Repository.Identity(oObject);
 			oChange.SiteCode = oObject.m_oClass.Props.ContainsKey("SiteCode") ? oObject.GetPropertyValue("SiteCode") as string : null;
 			Record(oRepository, oChange, InSession(oObject, sSession) ? sSession : null);
+			// A package's distribution point rows go with it.
+			if (oObject.m_oClass.IsA("SMS_Package"))
+				oRepository.Namespaces[sNamespace].RemoveAll(o => o.m_oClass.IsA("SMS_DistributionPoint")
+					&& string.Equals((string)o.GetPropertyValue("PackageID"), (string)oObject.GetPropertyValue("PackageID"), StringComparison.OrdinalIgnoreCase));
 		}
 
 		private static void Record(Repository oRepository, Change oChange, string sSession)
@@ -181,6 +185,12 @@ namespace System.Management
 							if (sMethod == "CommitSCF" && string.Equals(oChange.SiteCode, sSiteCode, StringComparison.OrdinalIgnoreCase))
 								Apply(oRepository.Namespaces[oChange.Namespace], oChange);
 						oChanges.RemoveAll(o => string.Equals(o.SiteCode, sSiteCode, StringComparison.OrdinalIgnoreCase));
+						break;
+					case "RefreshPkgSource":
+						// The package's source is refreshed: a new source version, stamped now.
+						ManagementBaseObject oPackage = oRepository.Find(oRepository.Namespaces[sNamespace], Repository.Identity(oInstance));
+						oPackage.SetPropertyValue("SourceVersion", (uint)oPackage.GetPropertyValue("SourceVersion") + 1);
+						oPackage.SetPropertyValue("LastRefreshTime", Now());
 						break;
 				}
 				return oOut;
