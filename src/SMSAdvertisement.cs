@@ -191,8 +191,8 @@ namespace Microsoft.SystemsManagementServer.Automation
         {
             get
             {
-                // Every lazy getter goes through this check, so only the first one read triggers a
-                // fetch; the setters skip it.
+                // Every lazy getter and setter goes through this check, so only the first one
+                // used triggers a fetch.
                 EnsureLazyPropertiesLoaded();
                 return m_cAssignedSchedules;
             }
@@ -205,7 +205,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bAssignedScheduleEnabled;
             }
-            set { m_bAssignedScheduleEnabled = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bAssignedScheduleEnabled = value; }
         }
 
         public bool AssignedScheduleIsGMT
@@ -215,7 +215,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bAssignedScheduleIsGMT;
             }
-            set { m_bAssignedScheduleIsGMT = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bAssignedScheduleIsGMT = value; }
         }
 
         public bool ExpirationTimeEnabled
@@ -225,7 +225,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bExpirationTimeEnabled;
             }
-            set { m_bExpirationTimeEnabled = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bExpirationTimeEnabled = value; }
         }
 
         public bool ExpirationTimeIsGMT
@@ -235,7 +235,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bExpirationTimeIsGMT;
             }
-            set { m_bExpirationTimeIsGMT = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bExpirationTimeIsGMT = value; }
         }
 
         public bool PresentTimeEnabled
@@ -245,7 +245,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bPresentTimeEnabled;
             }
-            set { m_bPresentTimeEnabled = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bPresentTimeEnabled = value; }
         }
 
         public bool PresentTimeIsGMT
@@ -255,7 +255,7 @@ namespace Microsoft.SystemsManagementServer.Automation
                 EnsureLazyPropertiesLoaded();
                 return m_bPresentTimeIsGMT;
             }
-            set { m_bPresentTimeIsGMT = value; }
+            set { EnsureLazyPropertiesLoaded(); m_bPresentTimeIsGMT = value; }
         }
 
 

@@ -114,7 +114,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			}
 			// Only stored locally; Save turns Manual into 1 and any other value into 2, and writes
 			// it from here only when RefreshSchedule is not null.
-			set { m_eRefreshType = value; }
+			set { EnsureLazyPropertiesLoaded(); m_eRefreshType = value; }
 		}
 
 		public SMSCollectionRuleCollection CollectionRules

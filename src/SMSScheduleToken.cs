@@ -218,15 +218,34 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			return oScheduleToken;
 		}
 		/// <summary>
-		/// Reads the shared start time and GMT flag, then picks the subclass by WMI class name. An
+		/// Reads the token's type and fields, then the durations shared by every type. An
 		/// unrecognized class name returns null.
 		/// </summary>
 		public static SMSScheduleToken ReadFromWMIToken(ManagementBaseObject oWMISchedToken) {
+			SMSScheduleToken oToken = ReadTypeFromWMIToken(oWMISchedToken);
+			if (oToken != null) {
+				oToken.DayDuration = (int)(uint)oWMISchedToken.GetPropertyValue("DayDuration");
+				oToken.HourDuration = (int)(uint)oWMISchedToken.GetPropertyValue("HourDuration");
+				oToken.MinuteDuration = (int)(uint)oWMISchedToken.GetPropertyValue("MinuteDuration");
+			}
+			return oToken;
+		}
+		/// <summary>
+		/// Writes the durations shared by every type onto a token's WMI instance.
+		/// </summary>
+		internal ManagementObject WithDurations(ManagementObject oWMIToken) {
+			oWMIToken.SetPropertyValue("DayDuration", DayDuration);
+			oWMIToken.SetPropertyValue("HourDuration", HourDuration);
+			oWMIToken.SetPropertyValue("MinuteDuration", MinuteDuration);
+			return oWMIToken;
+		}
+		/// <summary>
+		/// Reads the shared start time and GMT flag, then picks the subclass by WMI class name. An
+		/// unrecognized class name returns null.
+		/// </summary>
+		private static SMSScheduleToken ReadTypeFromWMIToken(ManagementBaseObject oWMISchedToken) {
 			DateTime dtStartTime = SDKHelper.ConvertSMSTimeToDateTime((string)oWMISchedToken.GetPropertyValue("StartTime"));
 			bool bIsGMT = (bool)oWMISchedToken.GetPropertyValue("IsGMT");
-			uint uiDayDuration = (uint)oWMISchedToken.GetPropertyValue("DayDuration");
-			uint uiHourDuration = (uint)oWMISchedToken.GetPropertyValue("HourDuration");
-			uint uiMinuteDuration = (uint)oWMISchedToken.GetPropertyValue("MinuteDuration");
 
 			switch (oWMISchedToken.ClassPath.ClassName) {
 				case "SMS_ST_NonRecurring":
@@ -370,7 +389,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			ManagementObject oWMIToken = oConnection.CreateInstance("SMS_ST_NonRecurring");
 			oWMIToken.SetPropertyValue("StartTime", SDKHelper.ConvertDateTimeToSMSTime(StartTime));
 			oWMIToken.SetPropertyValue("IsGMT", IsGMT);
-			return oWMIToken;
+			return WithDurations(oWMIToken);
 		}
 
 		/// <summary>
@@ -413,7 +432,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 				case IntervalTypes.Hours:	oWMIToken.SetPropertyValue("HourSpan", Interval); break;
 				case IntervalTypes.Minutes:	oWMIToken.SetPropertyValue("MinuteSpan", Interval); break;
 			}
-			return oWMIToken;
+			return WithDurations(oWMIToken);
 		}
 		internal override uint EncodeSecondDWORD() {
 			uint uiRecurrencePattern = (uint)SCHED_TOKEN_RECUR_INTERVAL << 19;
@@ -457,7 +476,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// The WMI Day property uses the same 1..7 weekday IDs as the string form.
 			oWMIToken.SetPropertyValue("Day", GetIDForWeekDay(WeekDay));
 			oWMIToken.SetPropertyValue("ForNumberOfWeeks", NumberOfWeeks);
-			return oWMIToken;
+			return WithDurations(oWMIToken);
 		}
 
 		internal override uint EncodeSecondDWORD() {

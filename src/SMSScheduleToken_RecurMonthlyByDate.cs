@@ -85,7 +85,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oWMIToken.SetPropertyValue("MonthDay", MonthDay);
 			oWMIToken.SetPropertyValue("ForNumberOfMonths", NumberOfMonths);
 
-			return oWMIToken;
+			return WithDurations(oWMIToken);
 		}
 
 		/// <summary>

@@ -103,7 +103,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oWMIToken.SetPropertyValue("WeekOrder", GetIDForWeekOrder(WeekOrder));
 			oWMIToken.SetPropertyValue("ForNumberOfMonths", NumberOfMonths);
 
-			return oWMIToken;
+			return WithDurations(oWMIToken);
 		}
 
 		/// <summary>

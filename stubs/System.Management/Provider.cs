@@ -60,8 +60,61 @@ namespace System.Management
 		/// <summary>The instances of a class (and the classes derived from it) a query sees.</summary>
 		public static List<ManagementBaseObject> Instances(Repository oRepository, string sNamespace, string sClassName, string sSession)
 		{
+			if (sClassName.StartsWith("SMS_CM_RES_COLL_", StringComparison.OrdinalIgnoreCase))
+				return Members(oRepository, sNamespace, sClassName, sSession);
 			ClassDef oClass = oRepository.Class(sClassName);
 			return View(oRepository, sNamespace, sSession).FindAll(o => o.m_oClass.IsA(oClass.Name));
+		}
+
+		/// <summary>
+		/// The members of the collection whose MemberClassName is given: the resources its stored
+		/// rules select, direct rules by ResourceID and query rules by running their WQL.
+		/// </summary>
+		private static List<ManagementBaseObject> Members(Repository oRepository, string sNamespace, string sClassName, string sSession)
+		{
+			ClassDef oMemberClass = new ClassDef();
+			ClassDef oBase = oRepository.Class("SMS_CollectionMember_a");
+			oMemberClass.Name = sClassName;
+			oMemberClass.Base = oBase;
+			oMemberClass.Keys = oBase.Keys;
+			oMemberClass.Props = oBase.Props;
+			List<ManagementBaseObject> oView = View(oRepository, sNamespace, sSession);
+			ManagementBaseObject oCollection = oView.Find(o => o.m_oClass.IsA("SMS_Collection")
+				&& string.Equals((string)o.GetPropertyValue("MemberClassName"), sClassName, StringComparison.OrdinalIgnoreCase));
+			if (oCollection == null)
+				throw new ManagementException("Invalid class " + sClassName);
+			Dictionary<decimal, ManagementBaseObject> oMembers = new Dictionary<decimal, ManagementBaseObject>();
+			foreach (ManagementBaseObject oRule in (ManagementBaseObject[])oCollection.GetPropertyValue("CollectionRules") ?? new ManagementBaseObject[0])
+			{
+				if (oRule.m_oClass.IsA("SMS_CollectionRuleDirect"))
+				{
+					ManagementBaseObject oResource = oView.Find(o => o.m_oClass.IsA((string)oRule.GetPropertyValue("ResourceClassName"))
+						&& Convert.ToDecimal(o.GetPropertyValue("ResourceID")) == Convert.ToDecimal(oRule.GetPropertyValue("ResourceID")));
+					if (oResource != null)
+						AddMember(oMembers, oMemberClass, oResource, true);
+					continue;
+				}
+				foreach (ManagementBaseObject oFound in new Wql((string)oRule.GetPropertyValue("QueryExpression")).Select(oRepository, sNamespace, sSession))
+				{
+					ManagementBaseObject oResource = oRepository.Find(oView, Repository.Identity(oFound.m_oClass, oFound.Keys()));
+					if (oResource != null)
+						AddMember(oMembers, oMemberClass, oResource, false);
+				}
+			}
+			return new List<ManagementBaseObject>(oMembers.Values);
+		}
+
+		private static void AddMember(Dictionary<decimal, ManagementBaseObject> oMembers, ClassDef oMemberClass, ManagementBaseObject oResource, bool bDirect)
+		{
+			decimal dResourceID = Convert.ToDecimal(oResource.GetPropertyValue("ResourceID"));
+			if (oMembers.ContainsKey(dResourceID) && !bDirect)
+				return;
+			ManagementBaseObject oMember = new ManagementBaseObject(oMemberClass);
+			foreach (string sProp in oMemberClass.Props.Keys)
+				if (oResource.m_oClass.Props.ContainsKey(sProp))
+					oMember.m_oValues[sProp] = Repository.Copy(oResource.GetPropertyValue(sProp));
+			oMember.SetPropertyValue("IsDirect", bDirect);
+			oMembers[dResourceID] = oMember;
 		}
 
 		private static string SiteCode(string sNamespace)
@@ -108,6 +161,11 @@ namespace System.Management
 				oObject.SetPropertyValue("SecurityKey", NewId(oRepository, sNamespace));
 			if (oClass.IsA("SMS_Collection"))
 				oObject.SetPropertyValue("MemberClassName", "SMS_CM_RES_COLL_" + oObject.GetPropertyValue("CollectionID"));
+			// A query rule is given its QueryID when it is first stored.
+			if (oClass.IsA("SMS_Collection") && oObject.GetPropertyValue("CollectionRules") != null)
+				foreach (ManagementBaseObject oRule in (ManagementBaseObject[])oObject.GetPropertyValue("CollectionRules"))
+					if (oRule.m_oClass.IsA("SMS_CollectionRuleQuery") && IsUnset(oRule.GetPropertyValue("QueryID")))
+						oRule.SetPropertyValue("QueryID", ++s_iNextId);
 		}
 
 		/// <summary>This moment as a DMTF datetime.</summary>
