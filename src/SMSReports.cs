@@ -303,6 +303,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			set
 			{
 				m_sSQLQuery=value;
+				m_bLazyPropertiesLoaded=true;
 			}
 		}
 
