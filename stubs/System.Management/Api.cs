@@ -66,11 +66,6 @@ namespace System.Management
 		{
 			get { return m_oKeys == null ? m_sClassName : Repository.FormatPath(m_sClassName, m_oKeys); }
 		}
-
-		public override string ToString()
-		{
-			return RelativePath;
-		}
 	}
 
 	public class ManagementNamedValueCollection
