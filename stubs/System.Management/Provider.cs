@@ -129,7 +129,7 @@ namespace System.Management
 		}
 
 		/// <summary>A new string id: the site code and five hex digits, never given before.</summary>
-		private static string NewId(Repository oRepository, string sNamespace)
+		private static string NewId(string sNamespace)
 		{
 			return SiteCode(sNamespace) + (++s_iNextId).ToString("X5");
 		}
@@ -143,7 +143,7 @@ namespace System.Management
 			{
 				bNew = true;
 				if (oClass.Property(oClass.Generated).Type == "string")
-					oObject.SetPropertyValue(oClass.Generated, NewId(oRepository, sNamespace));
+					oObject.SetPropertyValue(oClass.Generated, NewId(sNamespace));
 				else
 				{
 					decimal dMax = 0;
@@ -158,7 +158,7 @@ namespace System.Management
 					if (oObject.GetPropertyValue(sStamp) == null)
 						oObject.SetPropertyValue(sStamp, Now());
 			if (oClass.Props.ContainsKey("SecurityKey") && IsUnset(oObject.GetPropertyValue("SecurityKey")))
-				oObject.SetPropertyValue("SecurityKey", NewId(oRepository, sNamespace));
+				oObject.SetPropertyValue("SecurityKey", NewId(sNamespace));
 			if (oClass.IsA("SMS_Collection"))
 				oObject.SetPropertyValue("MemberClassName", "SMS_CM_RES_COLL_" + oObject.GetPropertyValue("CollectionID"));
 			// A query rule is given its QueryID when it is first stored.

@@ -272,13 +272,13 @@ namespace System.Management
 			if (Accept("."))
 			{
 				string sProp = Next();
-				return r => Value(r[sName], sProp);
+				return r => r[sName].GetPropertyValue(sProp);
 			}
 			return r =>
 			{
 				foreach (ManagementBaseObject oObject in r.Values)
 					if (oObject.m_oClass.Props.ContainsKey(sName))
-						return Value(oObject, sName);
+						return oObject.GetPropertyValue(sName);
 				throw new ManagementException("Invalid query: unknown property " + sName);
 			};
 		}
@@ -286,11 +286,6 @@ namespace System.Management
 		private static bool IsConstant(string sText)
 		{
 			return Array.IndexOf(new string[] { "TRUE", "FALSE", "NULL" }, sText.ToUpperInvariant()) >= 0;
-		}
-
-		private static object Value(ManagementBaseObject oObject, string sProp)
-		{
-			return oObject.GetPropertyValue(sProp);
 		}
 
 		private static bool Holds(string sOp, int? iOrder)
