@@ -139,6 +139,14 @@ namespace Automation.Tests
 			Assert.False(aMembers[0].IsDirect);
 			Assert.True(aMembers[0].IsClient && aMembers[0].IsActive && aMembers[0].IsAssigned && !aMembers[0].IsObsolete);
 			Assert.Equal(ClientTypes.Advanced, aMembers[0].ClientType);
+
+			SMSCollection oLimit = oProvider.Collections.Create("Members limit");
+			oLimit.CollectionRules.Add(new SMSCollectionRuleDirect("SMS_R_System", 1002, "Beta"));
+			oLimit.Save();
+			SMSCollection oLimited = oProvider.Collections.Create("Members limited");
+			oLimited.CollectionRules.Add(new SMSCollectionRuleQuery(oLimit.CollectionID, "select * from SMS_R_System where SMS_R_System.IsClient = TRUE", "Limited clients"));
+			oLimited.Save();
+			Assert.Equal(new int[] { 1002 }, oLimited.Members.Select(o => o.ResourceID));
 		}
 	}
 }

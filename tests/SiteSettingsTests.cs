@@ -92,6 +92,19 @@ namespace Automation.Tests
 			Assert.Equal(SiteTypes.SecondarySite, oSecondary.SiteType);
 			Assert.Equal("SECSERVER", oSecondary.SiteServer);
 			Assert.Empty(oSecondary.ChildSites);
+			Assert.All(s.ChildSites, o => Assert.Equal("ABC", o.ParentSiteCode));
+
+			SMSSiteSettings oPrimary = s.ChildPrimarySites[0];
+			Assert.Equal("SMS_DEF", oPrimary.SQLDatabase);
+			string sComment = s.Comment;
+			bool bSigning = s.SignInventoryData;
+			oPrimary.Comment = "Edited child site";
+			oPrimary.SignInventoryData = !bSigning;
+			SMSSiteSettings r = Site.Provider().GetSiteSettings("DEF");
+			Assert.Equal("Edited child site", r.Comment);
+			Assert.Equal(!bSigning, r.SignInventoryData);
+			Assert.Equal(sComment, Site.Settings().Comment);
+			Assert.Equal(bSigning, Site.Settings().SignInventoryData);
 		}
 
 		private static string[] Codes(SMSSiteSettings[] aSites)

@@ -68,7 +68,8 @@ namespace System.Management
 
 		/// <summary>
 		/// The members of the collection whose MemberClassName is given: the resources its stored
-		/// rules select, direct rules by ResourceID and query rules by running their WQL.
+		/// rules select, direct rules by ResourceID and query rules by running their WQL, within the
+		/// members of the collection a query rule is limited to.
 		/// </summary>
 		private static List<ManagementBaseObject> Members(Repository oRepository, string sNamespace, string sClassName, string sSession)
 		{
@@ -94,10 +95,13 @@ namespace System.Management
 						AddMember(oMembers, oMemberClass, oResource, true);
 					continue;
 				}
+				// A rule limited to another collection keeps only that collection's members.
+				string sLimitTo = (string)oRule.GetPropertyValue("LimitToCollectionID");
+				List<ManagementBaseObject> oLimit = string.IsNullOrEmpty(sLimitTo) ? null : Members(oRepository, sNamespace, "SMS_CM_RES_COLL_" + sLimitTo, sSession);
 				foreach (ManagementBaseObject oFound in new Wql((string)oRule.GetPropertyValue("QueryExpression")).Select(oRepository, sNamespace, sSession))
 				{
 					ManagementBaseObject oResource = oRepository.Find(oView, Repository.Identity(oFound.m_oClass, oFound.Keys()));
-					if (oResource != null)
+					if (oResource != null && (oLimit == null || oLimit.Exists(o => Convert.ToDecimal(o.GetPropertyValue("ResourceID")) == Convert.ToDecimal(oResource.GetPropertyValue("ResourceID")))))
 						AddMember(oMembers, oMemberClass, oResource, false);
 				}
 			}
