@@ -183,8 +183,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		private string m_sSecurityKey;
 		private string m_sSQLQuery;
 		/// <summary>
-		/// False until LoadLazyProperties runs. It is never reset, so the SQL text is fetched at
-		/// most once per object.
+		/// False until LoadLazyProperties runs or the SQLQuery setter sets the text. It is never
+		/// reset, so the SQL text is fetched at most once per object.
 		/// </summary>
 		private bool m_bLazyPropertiesLoaded=false;
 

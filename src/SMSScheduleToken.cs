@@ -423,7 +423,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			oWMIToken.SetPropertyValue("StartTime", SDKHelper.ConvertDateTimeToSMSTime(StartTime));
 			oWMIToken.SetPropertyValue("IsGMT", IsGMT);
 			// All three spans are cleared first so that exactly one, chosen by IntervalType, is
-			// non-zero. ReadFromWMIToken uses that to pick the type.
+			// non-zero. ReadTypeFromWMIToken uses that to pick the type.
 			oWMIToken.SetPropertyValue("DaySpan", 0);
 			oWMIToken.SetPropertyValue("HourSpan", 0);
 			oWMIToken.SetPropertyValue("MinuteSpan", 0);

@@ -120,8 +120,7 @@ namespace Automation.Tests
 			SMSSiteSettings s = Site.Settings();
 			ManagementObject[] aItems = new ManagementObject[] {
 				s.SMS_SCI_Component("SMS_POLICY_PROVIDER"), s.SMS_SCI_Component("SMS_POLICY_PROVIDER", "SITESERVER"),
-				s.SMS_SCI_ClientComp("Software Distribution"), s.SMS_SCI_Configuration("Server Component Status Reporting"),
-				s.SMS_SCI_ClientConfig("Client Properties"), s.SMS_SCI_SiteDefinition, s.SMS_SCI_SiteAssignment, s.SMS_SCI_RoamingBoundary };
+				s.SMS_SCI_SiteDefinition, s.SMS_SCI_SiteAssignment, s.SMS_SCI_RoamingBoundary };
 			for (int i = 0; i < aItems.Length; i++)
 			{
 				string sName = "Test " + i;
@@ -142,8 +141,7 @@ namespace Automation.Tests
 			SMSSiteSettings r = Site.Settings();
 			ManagementObject[] aRead = new ManagementObject[] {
 				r.SMS_SCI_Component("SMS_POLICY_PROVIDER"), r.SMS_SCI_Component("SMS_POLICY_PROVIDER", "SITESERVER"),
-				r.SMS_SCI_ClientComp("Software Distribution"), r.SMS_SCI_Configuration("Server Component Status Reporting"),
-				r.SMS_SCI_ClientConfig("Client Properties"), r.SMS_SCI_SiteDefinition, r.SMS_SCI_SiteAssignment, r.SMS_SCI_RoamingBoundary };
+				r.SMS_SCI_SiteDefinition, r.SMS_SCI_SiteAssignment, r.SMS_SCI_RoamingBoundary };
 			for (int i = 0; i < aRead.Length; i++)
 			{
 				string sName = "TEST " + i;

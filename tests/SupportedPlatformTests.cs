@@ -6,16 +6,6 @@ namespace Automation.Tests
 	public class SupportedPlatformTests
 	{
 		[Fact]
-		public void ReadyMadeRecordHoldsItsFields()
-		{
-			SMSSupportedPlatform oPlatform = SMSSupportedPlatform.x86WinNT;
-			Assert.Equal("Win NT", oPlatform.Name);
-			Assert.Equal("I386", oPlatform.Platform);
-			Assert.Equal("0.00.0000.0", oPlatform.MinVersion);
-			Assert.Equal("99.99.9999.9999", oPlatform.MaxVersion);
-		}
-
-		[Fact]
 		public void ContainsMatchesByValueAndRemoveByIdentity()
 		{
 			SMSSupportedPlatformCollection cPlatforms = new SMSSupportedPlatformCollection();

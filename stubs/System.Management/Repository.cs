@@ -17,7 +17,7 @@ namespace System.Management
 	internal class PropDef
 	{
 		public string Name;
-		/// <summary>CIM type: string, uint8, uint32, sint32, uint64, boolean, datetime or object; IsArray for arrays.</summary>
+		/// <summary>CIM type: string, uint8, uint32, sint32, boolean, datetime or object; IsArray for arrays.</summary>
 		public string Type;
 		public bool IsArray;
 	}
@@ -187,7 +187,6 @@ namespace System.Management
 				case "uint8": return typeof(byte);
 				case "uint32": return typeof(uint);
 				case "sint32": return typeof(int);
-				case "uint64": return typeof(ulong);
 				case "boolean": return typeof(bool);
 				case "object": return typeof(ManagementBaseObject);
 			}
@@ -213,7 +212,6 @@ namespace System.Management
 				case "uint8": return unchecked((byte)System.Convert.ToInt64(oValue));
 				case "uint32": return unchecked((uint)System.Convert.ToInt64(oValue));
 				case "sint32": return unchecked((int)System.Convert.ToInt64(oValue));
-				case "uint64": return unchecked((ulong)System.Convert.ToInt64(oValue));
 				case "boolean": return System.Convert.ToBoolean(oValue, CultureInfo.InvariantCulture);
 			}
 			return System.Convert.ToString(oValue, CultureInfo.InvariantCulture);
@@ -262,8 +260,6 @@ namespace System.Management
 		/// </summary>
 		public static void ParsePath(string sPath, out string sClassName, out Dictionary<string, object> oKeys)
 		{
-			if (sPath.StartsWith("\\\\") && sPath.IndexOf(':') > 0)
-				sPath = sPath.Substring(sPath.IndexOf(':') + 1);
 			int iDot = sPath.IndexOf('.');
 			oKeys = null;
 			sClassName = iDot < 0 ? sPath : sPath.Substring(0, iDot);
@@ -295,8 +291,6 @@ namespace System.Management
 				sb.Append(i == 0 ? "." : ",").Append(alNames[i]).Append('=');
 				if (oValue is string || oValue == null)
 					sb.Append('"').Append(((string)oValue ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"")).Append('"');
-				else if (oValue is bool)
-					sb.Append((bool)oValue ? "TRUE" : "FALSE");
 				else
 					sb.Append(System.Convert.ToString(oValue, CultureInfo.InvariantCulture));
 			}
@@ -314,7 +308,7 @@ namespace System.Management
 				object oValue;
 				oKeys.TryGetValue(sKey, out oValue);
 				sb.Append('|').Append(oValue is string ? "s" + ((string)oValue).ToUpperInvariant()
-					: oValue is bool ? "b" + oValue : oValue == null ? "-" : "n" + System.Convert.ToDecimal(oValue));
+					: oValue == null ? "-" : "n" + System.Convert.ToDecimal(oValue));
 			}
 			return sb.ToString();
 		}
@@ -361,9 +355,6 @@ namespace System.Management
 				ManagementBaseObject oStored = oObject.CopyTo(new ManagementBaseObject());
 				Provider.BeforePut(this, sNamespace, oStored, sSession);
 				Provider.Store(this, sNamespace, oStored, sSession);
-				// The caller's object takes what the server set, as a re-read would show.
-				oObject.m_oValues.Clear();
-				oStored.CopyTo(oObject);
 				return new ManagementPath(oStored.m_oClass.Name, oStored.Keys());
 			}
 		}
