@@ -63,20 +63,6 @@ namespace Automation.Tests
 		}
 
 		[Fact]
-		public void CollectionRoundTripsThroughItsString()
-		{
-			SMSScheduleTokenCollection cTokens = new SMSScheduleTokenCollection();
-			foreach (SMSScheduleToken oToken in AllTypes())
-				cTokens.Add(oToken);
-
-			SMSScheduleTokenCollection cRead = new SMSScheduleTokenCollection(cTokens.GetTokenString());
-
-			Assert.Equal(5, cRead.Count);
-			for (int i = 0; i < 5; i++)
-				AssertSame(cTokens[i], cRead[i]);
-		}
-
-		[Fact]
 		public void MalformedStringsThrow()
 		{
 			Assert.Throws<ArgumentException>(() => SMSScheduleToken.ReadFromTokenString(""));

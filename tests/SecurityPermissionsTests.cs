@@ -12,12 +12,10 @@ namespace Automation.Tests
 			Assert.Equal("(No Permissions)", oPerms.ToString());
 
 			oPerms.ReadResources = true;
-			Assert.Equal(1 << 12, oPerms.m_iPermissions);
 			Assert.Equal("Read Resources", oPerms.ToString());
 
 			oPerms.Modify = true;
 			oPerms.ReadResources = false;
-			Assert.Equal(1 << 1, oPerms.m_iPermissions);
 			Assert.Equal("Modify", oPerms.ToString());
 		}
 

@@ -14,15 +14,15 @@ namespace Automation.Tests
 		private static void RoundTrip<T>(string sUser, T oPermissions, Action<string, T> fSet, Func<string, T> fGet,
 			Func<StringCollection> fUsers, Func<Hashtable> fAll, Action<string> fDelete) where T : SMSSecurityPermissions
 		{
-			Assert.Equal(0, fGet(sUser).m_iPermissions);
+			Assert.Equal("(No Permissions)", fGet(sUser).ToString());
 			fSet(sUser, oPermissions);
-			Assert.Equal(oPermissions.m_iPermissions, fGet(sUser).m_iPermissions);
+			Assert.Equal(oPermissions.ToString(), fGet(sUser).ToString());
 			Assert.Contains(sUser, fUsers().Cast<string>());
 			if (fAll != null)
-				Assert.Equal(oPermissions.m_iPermissions, ((T)fAll()[sUser]).m_iPermissions);
+				Assert.Equal(oPermissions.ToString(), fAll()[sUser].ToString());
 			fDelete(sUser);
 			Assert.DoesNotContain(sUser, fUsers().Cast<string>());
-			Assert.Equal(0, fGet(sUser).m_iPermissions);
+			Assert.Equal("(No Permissions)", fGet(sUser).ToString());
 		}
 
 		[Fact]
@@ -58,8 +58,8 @@ namespace Automation.Tests
 
 			oPackage.Security.SetUserPermissions(u, new SMSPackagePermissions(true) { Create = false });
 			Assert.Empty(oOther.Security.GetAllUsers());
-			Assert.Equal(0, oOther.Security.GetUserPermissions(u).m_iPermissions);
-			Assert.Equal(new SMSPackagePermissions(true) { Create = false }.m_iPermissions, p.Packages.Get(oPackage.PackageID).Security.GetUserPermissions(u).m_iPermissions);
+			Assert.Equal("(No Permissions)", oOther.Security.GetUserPermissions(u).ToString());
+			Assert.Equal(new SMSPackagePermissions(true) { Create = false }.ToString(), p.Packages.Get(oPackage.PackageID).Security.GetUserPermissions(u).ToString());
 			oPackage.Security.DeleteUserPermissions(u);
 
 			RoundTrip(u, new SMSPackagePermissions(true) { Create = false }, oPackage.Security.SetUserPermissions, oPackage.Security.GetUserPermissions, oPackage.Security.GetAllUsers, null, oPackage.Security.DeleteUserPermissions);

@@ -8,7 +8,7 @@ namespace Automation.Tests
 		[Fact]
 		public void ContainsMatchesByValueAndRemoveByIdentity()
 		{
-			SMSSupportedPlatformCollection cPlatforms = new SMSSupportedPlatformCollection();
+			SMSSupportedPlatformCollection cPlatforms = Site.Provider().Packages.Create("Platforms").Programs.Create("Run", "run.exe").SupportedOperatingSystems;
 			SMSSupportedPlatform oAdded = SMSSupportedPlatform.AllWin95;
 			cPlatforms.Add(oAdded);
 
