@@ -175,8 +175,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 					// with the numbers.
 					sPortDescriptions = sPortNumbers.Replace(',','\t');
 				}
-				// An empty number or description string leaves the list empty.
-				if (sPortNumbers != "" && sPortDescriptions != "")
+				// An empty number string leaves the list empty; an empty description string is one
+				// empty description, as a single port with no description is saved.
+				if (sPortNumbers != "")
 				{
 					// Numbers and descriptions are paired by index, the i-th comma field with the
 					// i-th tab field; a number that isn't numeric text makes Convert.ToInt32

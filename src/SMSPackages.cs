@@ -561,11 +561,11 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oPackage.SetPropertyValue("ShareType", (uint) ShareType);
 			oPackage.SetPropertyValue("Version", Version);
 
-			// Derived rather than stored: an empty PkgSourcePath gives 1 whatever
+			// Derived rather than stored: an empty or null PkgSourcePath gives 1 whatever
 			// UseCompressedSource is, a non-empty path gives 2, or 3 when UseCompressedSource is
 			// true.
 			uint uiPkgSourceFlag = 0;
-			if (PkgSourcePath.Length == 0)
+			if (PkgSourcePath == null || PkgSourcePath.Length == 0)
 				uiPkgSourceFlag = 1;
 			else if (!UseCompressedSource)
 				uiPkgSourceFlag = 2;

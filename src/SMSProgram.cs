@@ -462,9 +462,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 			set
 			{
 				m_sRemovalKey = value;
-				// A non-empty key marks the program as uninstallable, and an empty string clears
-				// that flag.
-				if(m_sRemovalKey.Length > 0)
+				// A non-empty key marks the program as uninstallable, and an empty string or null
+				// clears that flag.
+				if(m_sRemovalKey != null && m_sRemovalKey.Length > 0)
 					ProgramFlags |= AP_SUPPORT_UNINSTALL;
 				else
 					ProgramFlags &= ~(AP_SUPPORT_UNINSTALL);

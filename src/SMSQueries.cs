@@ -310,6 +310,9 @@ namespace Microsoft.SystemsManagementServer.Automation {
 				case "SMS_Advertisement":
 					ObjectType=QueryObjectTypes.Advertisement;
 					break;
+				case "SMS_Collection":
+					ObjectType=QueryObjectTypes.Collection;
+					break;
 				case "SMS_Package":
 					ObjectType=QueryObjectTypes.Package;
 					break;
@@ -345,11 +348,11 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// stored property encodes all three kinds of limit in one string.
 			LimitToCollectionID="";
 			// The literal <Prompt> means the collection is chosen when the query runs, an empty
-			// string means no limit, and any other text is a collection ID. For instance, a stored
+			// or null string means no limit, and any other text is a collection ID. For instance, a stored
 			// value X1 gives LimitToCollection with LimitToCollectionID set to X1.
 			if (sCollectionID=="<Prompt>")
 				CollectionLimit=CollectionLimitingTypes.Prompt;
-			else if (sCollectionID.Length==0)
+			else if (sCollectionID==null || sCollectionID.Length==0)
 				CollectionLimit=CollectionLimitingTypes.NoLimit;
 			else
 			{
@@ -379,6 +382,9 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			{
 				case QueryObjectTypes.Advertisement:
 					sClass="SMS_Advertisement";
+					break;
+				case QueryObjectTypes.Collection:
+					sClass="SMS_Collection";
 					break;
 				case QueryObjectTypes.Package:
 					sClass="SMS_Package";

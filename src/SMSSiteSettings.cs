@@ -368,8 +368,16 @@ namespace Microsoft.SystemsManagementServer.Automation
 		~SMSSiteSettings()
 		{
 			// Runs on the finalizer thread and calls ReleaseSessionHandle with the stored handle,
-			// then drops the context and provider references.
-			ReleaseSessionHandle();
+			// then drops the context and provider references. An exception thrown here would end
+			// the process, so a release that fails (a lost connection, or a constructor that
+			// failed before it had a handle) is dropped.
+			try
+			{
+				ReleaseSessionHandle();
+			}
+			catch (Exception)
+			{
+			}
 			m_oWMIContext = null;
 			m_oProvider = null;
 		}

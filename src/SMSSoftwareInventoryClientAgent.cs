@@ -205,12 +205,13 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public bool		ExcludeFilesInWindowsDirectory;
 
 		/// <summary>
-		/// The getter reports true only when Path is exactly "*".
+		/// The getter reports true only when Path is exactly "*"; setting true makes Path "*",
+		/// and setting false leaves Path as it is.
 		/// </summary>
 		public bool		InventoryAllClientHardDisks
 		{
 			get	{	return Path == "*";	}
-			set {	Path = "*"; }
+			set {	if (value) Path = "*"; }
 		}
 
 		public SMSInventoriedFileType(string sName,string sPath,bool bIncludeSubDirectories,bool bExcludeEncryptedAndCompressedFiles,bool bExcludeFilesInWindowsDirectory)
@@ -276,7 +277,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public bool		InventoryAllClientHardDisks
 		{
 			get	{	return Path == "*";	}
-			set {	Path = "*"; }
+			set {	if (value) Path = "*"; }
 		}
 
 		public SMSCollectedFileType(string sName,string sPath,bool bIncludeSubDirectories,bool bExcludeEncryptedAndCompressedFiles,int iMaxSize)

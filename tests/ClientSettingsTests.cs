@@ -94,7 +94,9 @@ namespace Automation.Tests
 			a.InventorySchedule = Token(6);
 			a.ReportFileDetails = false;
 			a.ReportProductDetails = true;
-			a.InventoriedFileTypes.Add(new SMSInventoriedFileType("*.dll", "C:\\Program Files", false, true, false));
+			SMSInventoriedFileType oDll = new SMSInventoriedFileType("*.dll", "C:\\Program Files", false, true, false);
+			oDll.InventoryAllClientHardDisks = false;
+			a.InventoriedFileTypes.Add(oDll);
 			a.CollectedFileTypes.Clear();
 			a.CollectedFileTypes.Add(new SMSCollectedFileType("*.ini", "*", true, false, 64));
 			a.SaveSettings();
@@ -111,6 +113,9 @@ namespace Automation.Tests
 			SMSCollectedFileType oFile = r.CollectedFileTypes[0];
 			Assert.Equal(new object[] { "*.ini", true, true, false, 64 },
 				new object[] { oFile.Name, oFile.InventoryAllClientHardDisks, oFile.IncludeSubDirectories, oFile.ExcludeEncryptedAndCompressedFiles, oFile.MaxSize });
+			oFile.Path = "D:\\Config";
+			oFile.InventoryAllClientHardDisks = false;
+			Assert.Equal("D:\\Config", oFile.Path);
 		}
 
 		[Fact]

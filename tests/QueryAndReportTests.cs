@@ -39,6 +39,9 @@ namespace Automation.Tests
 			Assert.Equal(CollectionLimitingTypes.Prompt, oPrompt.CollectionLimit);
 			Assert.Equal("", oPrompt.LimitToCollectionID);
 			Assert.Equal(QueryObjectTypes.Unspecified, oPrompt.ObjectType);
+			oQuery.ObjectType = QueryObjectTypes.Collection;
+			oQuery.Save();
+			Assert.Equal(QueryObjectTypes.Collection, oProvider.Queries.Get(oQuery.QueryID).ObjectType);
 
 			oProvider.Queries.Delete(oQuery);
 			Assert.Throws<ManagementException>(() => oProvider.Queries.Get(oQuery.QueryID));

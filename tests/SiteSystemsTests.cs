@@ -181,6 +181,11 @@ namespace Automation.Tests
 			}
 
 			oPorts.Clear();
+			oPorts.Add(new SMSIISPort(8000, ""));
+			oPorts.SaveSettings();
+			Assert.Equal(1, Site.Settings().IISPorts.Count);
+
+			oPorts.Clear();
 			oPorts.Add(new SMSIISPort(80, "Default Web Site"));
 			oPorts.Add(new SMSIISPort(8080, "Alternate Site"));
 			oPorts.PreferedPort = 8080;
