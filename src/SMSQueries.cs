@@ -348,8 +348,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// stored property encodes all three kinds of limit in one string.
 			LimitToCollectionID="";
 			// The literal <Prompt> means the collection is chosen when the query runs, an empty
-			// or null string means no limit, and any other text is a collection ID. For instance, a stored
-			// value X1 gives LimitToCollection with LimitToCollectionID set to X1.
+			// or null string means no limit, and any other text is a collection ID. For instance,
+			// a stored value X1 gives LimitToCollection with LimitToCollectionID set to X1.
 			if (sCollectionID=="<Prompt>")
 				CollectionLimit=CollectionLimitingTypes.Prompt;
 			else if (sCollectionID==null || sCollectionID.Length==0)
