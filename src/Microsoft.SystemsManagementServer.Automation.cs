@@ -1321,9 +1321,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oNewRule.SetPropertyValue("NewName",sDisplayName);
 			oNewRule.SetPropertyValue("OriginalName",sInventoriedName);
 			// Save the new object
-			string sScrollOrderPath = oNewRule.Put(new PutOptions(m_oProvider.Context)).RelativePath;
+			string sNewRulePath = oNewRule.Put(new PutOptions(m_oProvider.Context)).RelativePath;
 			// Bind to the newly created object
-			oNewRule = m_oProvider.Connection.GetObject(sScrollOrderPath,m_oProvider.Context);
+			oNewRule = m_oProvider.Connection.GetObject(sNewRulePath,m_oProvider.Context);
 
 			// The object is fetched again from the path Put returned before loading, so RuleId
 			// comes from the stored rule, not from the local instance built by CreateInstance.

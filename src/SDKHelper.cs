@@ -47,7 +47,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			UInt16 iHour;
 			UInt16 iMinute;
 			UInt16 iSecond;
-			DateTime oToken;
+			DateTime dtDate;
 
 			// Fields are read from fixed offsets in the first 14 characters, so the fraction and
 			// offset are ignored. A shorter string throws ArgumentOutOfRangeException, a non-digit
@@ -62,9 +62,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 			// The result has DateTimeKind.Unspecified, and a round trip through
 			// ConvertDateTimeToSMSTime loses any sub-second part.
-			oToken = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond);
+			dtDate = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond);
 
-			return oToken;
+			return dtDate;
 		}
 
 		/// <summary>

@@ -306,10 +306,10 @@ namespace Microsoft.SystemsManagementServer.Automation {
 					string sDetail = (string)arrDetails.GetValue(i);
 					// The unboxing cast needs each element to be a boxed uint; another numeric
 					// type throws InvalidCastException.
-					uint iFlag = (uint)arrFlags.GetValue(i);
+					uint uiFlag = (uint)arrFlags.GetValue(i);
 					// Only a flag of 0 counts as local; any other value, e.g. 2, reads as
 					// non-local, and SaveSettings writes it back as 1.
-					bool bLocalRoamingBoundary = (iFlag == 0 ? true : false);
+					bool bLocalRoamingBoundary = (uiFlag == 0 ? true : false);
 
 					if (sType == "ip subnets") m_cIPSubnets.Add(new SMSRoamingBoundaryIPSubnet(sDetail, bLocalRoamingBoundary));
 					else if (sType == "ad site name") m_cADSites.Add(new SMSRoamingBoundaryADSite(sDetail, bLocalRoamingBoundary));

@@ -41,8 +41,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		public SMSCollection Get(string sCollectionID) {
 			// Builds a keyed object path from the ID, for example XYZ00010 gives
 			// SMS_Collection.CollectionID="XYZ00010".
-			string sQuery = "SMS_Collection.CollectionID=\""+sCollectionID+"\"";
-			ManagementObject oObject = m_oProvider.Connection.GetObject(sQuery, m_oProvider.Context);
+			string sPath = "SMS_Collection.CollectionID=\""+sCollectionID+"\"";
+			ManagementObject oObject = m_oProvider.Connection.GetObject(sPath, m_oProvider.Context);
 			return new SMSCollection(m_oProvider, oObject, true);
 		}
 		
@@ -116,10 +116,10 @@ namespace Microsoft.SystemsManagementServer.Automation {
 
 			// The path carries both keys, for example parent COLLROOT and child XYZ00010; only
 			// that one link is removed, and the child's other links stay.
-			string sQueryString =  @"SMS_CollectToSubCollect.parentCollectionID=""" + sParentCollectionID +
+			string sLinkPath =  @"SMS_CollectToSubCollect.parentCollectionID=""" + sParentCollectionID +
 								 @""",subCollectionID=""" + sChildCollectionID +
 								 @"""";			
-			m_oProvider.Connection.DeleteObject(sQueryString, m_oProvider.Context);
+			m_oProvider.Connection.DeleteObject(sLinkPath, m_oProvider.Context);
 		}
 		#endregion
 

@@ -58,8 +58,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			ReportIDs = ArrayToIntArray(oReportIDs);
 		}
 		public void Save() {
-			string dPath = "SMS_ReportDashboard.DashboardID=" + m_iDashboardID;
-			ManagementObject oDashboard = m_oProvider.Connection.GetObject(dPath, m_oProvider.Context);
+			string sPath = "SMS_ReportDashboard.DashboardID=" + m_iDashboardID;
+			ManagementObject oDashboard = m_oProvider.Connection.GetObject(sPath, m_oProvider.Context);
 
 			oDashboard.SetPropertyValue("Name", Name);
 			oDashboard.SetPropertyValue("ColumnCount", DashboardColumns);
@@ -72,8 +72,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			oDashboard.Put(new PutOptions(m_oProvider.Context));
 		}
 		public void Delete() {
-			string dPath = "SMS_ReportDashboard.DashboardID=" + m_iDashboardID;
-			m_oProvider.Connection.DeleteObject(dPath, m_oProvider.Context);
+			string sPath = "SMS_ReportDashboard.DashboardID=" + m_iDashboardID;
+			m_oProvider.Connection.DeleteObject(sPath, m_oProvider.Context);
 		}
 
 		/// <summary>

@@ -40,8 +40,8 @@ namespace Microsoft.SystemsManagementServer.Automation
       // Backslashes and double quotes are escaped so the site code stays inside the double-quoted
       // WQL string, and a null code queries for an empty one.
       string sSiteCode = (m_oSiteSettings.SiteCode ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
-      ManagementObjectCollection sites = m_oSiteSettings.Connection.ExecuteQuery("SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\"" + sSiteCode + "\" AND RoleName=\"" + "SMS Distribution Point" + "\"", m_oSiteSettings.Context);
-      foreach (ManagementObject obj in sites)
+      ManagementObjectCollection rResults = m_oSiteSettings.Connection.ExecuteQuery("SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\"" + sSiteCode + "\" AND RoleName=\"" + "SMS Distribution Point" + "\"", m_oSiteSettings.Context);
+      foreach (ManagementObject obj in rResults)
         oDistributionPoints.Add(new SMSDistributionPoint(m_oSiteSettings, obj));
 
       // Each enumeration runs a new query, so the list reflects the repository at that moment.

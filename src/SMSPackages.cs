@@ -434,10 +434,10 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 			// Only flag value 3 sets compressed source; any other value leaves UseCompressedSource
 			// at its default of false.
-			uint iPkgSourceFlag = (uint) oPackage.GetPropertyValue("PkgSourceFlag");
+			uint uiPkgSourceFlag = (uint) oPackage.GetPropertyValue("PkgSourceFlag");
 			PkgSourcePath = (string) oPackage.GetPropertyValue("PkgSourcePath");
 
-			if (iPkgSourceFlag == 3)
+			if (uiPkgSourceFlag == 3)
 				UseCompressedSource = true;
 
 			ShareName = (string) oPackage.GetPropertyValue("ShareName");

@@ -31,7 +31,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// The same object for the life of this agent; RefreshSettings overwrites its flags in
 		/// place, and RemoteControlAccessLevel reads and writes through it.
 		/// </summary>
-		SMSRemoteAccessPermissions m_cRemoteAccessAllowed = new SMSRemoteAccessPermissions();
+		SMSRemoteAccessPermissions m_oRemoteAccessAllowed = new SMSRemoteAccessPermissions();
 		StringCollection m_cCompatibleDrivers = new StringCollection();
 		/// <summary>
 		/// Passed to SMS_SCI_ClientComp by both RefreshSettings and SaveSettings, so reads and
@@ -75,7 +75,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// <summary>
 		/// Gets the remote actions that are permitted during a remote control session.
 		/// </summary>
-		public SMSRemoteAccessPermissions RemoteAccessAllowed { get { return m_cRemoteAccessAllowed; } }
+		public SMSRemoteAccessPermissions RemoteAccessAllowed { get { return m_oRemoteAccessAllowed; } }
 		/// <summary>
 		/// Indicates the level of remote assistance permitted on the client computer.
 		/// </summary>
@@ -148,12 +148,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 
 			// The six flags are written into the shared permissions object in place, so a caller
 			// holding RemoteAccessAllowed sees the new values at once.
-			m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Chat").GetPropertyValue("Value") == 1U);
-			m_cRemoteAccessAllowed.RestartClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Reboot").GetPropertyValue("Value") == 1U);
-			m_cRemoteAccessAllowed.RunCommandsOnClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Remote Execute").GetPropertyValue("Value") == 1U);
-			m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow File Transfer").GetPropertyValue("Value") == 1U);
-			m_cRemoteAccessAllowed.ViewClientComputerConfiguration = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow View Configuration").GetPropertyValue("Value") == 1U);
-			m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Takeover").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Chat").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.RestartClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Reboot").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.RunCommandsOnClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Remote Execute").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow File Transfer").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.ViewClientComputerConfiguration = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow View Configuration").GetPropertyValue("Value") == 1U);
+			m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = ((uint)m_oSiteSettings.GetEmbeddedProperty(oSCIAgent, "Allow Takeover").GetPropertyValue("Value") == 1U);
 
 			// Two stored flags collapse into three levels. View=1 with control=1 gives
 			// FullControl, and view=1 alone gives RemoteViewing. A view value other than 1 gives
@@ -225,12 +225,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// RefreshSettings rebuilds the flags from their own entries and does not read this
 			// one.
 			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Control Level", (int)RemoteControlAccessLevel, "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Chat", (m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient? 1 : 0), "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Reboot", (m_cRemoteAccessAllowed.RestartClientComputer? 1 : 0), "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Remote Execute", (m_cRemoteAccessAllowed.RunCommandsOnClientComputer? 1 : 0), "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow File Transfer", (m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer? 1 : 0), "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow View Configuration", (m_cRemoteAccessAllowed.ViewClientComputerConfiguration? 1 : 0), "REG_DWORD", "");
-			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Takeover", (m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Chat", (m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Reboot", (m_oRemoteAccessAllowed.RestartClientComputer? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Remote Execute", (m_oRemoteAccessAllowed.RunCommandsOnClientComputer? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow File Transfer", (m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow View Configuration", (m_oRemoteAccessAllowed.ViewClientComputerConfiguration? 1 : 0), "REG_DWORD", "");
+			m_oSiteSettings.SetEmbeddedProperty(oSCIAgent, "Allow Takeover", (m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse? 1 : 0), "REG_DWORD", "");
 			// Control is 1 only for FullControl, while view and Enable RA are 1 for both
 			// RemoteViewing and FullControl, so RefreshSettings maps these values back to the same
 			// level.
@@ -280,20 +280,20 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// Returns Full only when all six flags are true and None only when all six are false;
 			// any mix, for example chat on and reboot off, gives Limited.
 			get {
-				if (m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient &&
-					m_cRemoteAccessAllowed.RestartClientComputer &&
-					m_cRemoteAccessAllowed.RunCommandsOnClientComputer &&
-					m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer &&
-					m_cRemoteAccessAllowed.ViewClientComputerConfiguration &&
-					m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse) {
+				if (m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient &&
+					m_oRemoteAccessAllowed.RestartClientComputer &&
+					m_oRemoteAccessAllowed.RunCommandsOnClientComputer &&
+					m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer &&
+					m_oRemoteAccessAllowed.ViewClientComputerConfiguration &&
+					m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse) {
 					return RemoteControlAccessLevels.Full;
 				}
-				else if (!m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient &&
-					!m_cRemoteAccessAllowed.RestartClientComputer &&
-					!m_cRemoteAccessAllowed.RunCommandsOnClientComputer &&
-					!m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer &&
-					!m_cRemoteAccessAllowed.ViewClientComputerConfiguration &&
-					!m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse) {
+				else if (!m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient &&
+					!m_oRemoteAccessAllowed.RestartClientComputer &&
+					!m_oRemoteAccessAllowed.RunCommandsOnClientComputer &&
+					!m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer &&
+					!m_oRemoteAccessAllowed.ViewClientComputerConfiguration &&
+					!m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse) {
 					return RemoteControlAccessLevels.None;
 				}
 				else
@@ -303,20 +303,20 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// six flags as they are.
 			set {
 				if (value == RemoteControlAccessLevels.Full) {
-					m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient = true;
-					m_cRemoteAccessAllowed.RestartClientComputer = true;
-					m_cRemoteAccessAllowed.RunCommandsOnClientComputer = true;
-					m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer = true;
-					m_cRemoteAccessAllowed.ViewClientComputerConfiguration = true;
-					m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = true;
+					m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient = true;
+					m_oRemoteAccessAllowed.RestartClientComputer = true;
+					m_oRemoteAccessAllowed.RunCommandsOnClientComputer = true;
+					m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer = true;
+					m_oRemoteAccessAllowed.ViewClientComputerConfiguration = true;
+					m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = true;
 				}
 				else if (value == RemoteControlAccessLevels.None) {
-					m_cRemoteAccessAllowed.ExchangeTextMessagesWithClient = false;
-					m_cRemoteAccessAllowed.RestartClientComputer = false;
-					m_cRemoteAccessAllowed.RunCommandsOnClientComputer = false;
-					m_cRemoteAccessAllowed.TransferFilesToAndfromClientComputer = false;
-					m_cRemoteAccessAllowed.ViewClientComputerConfiguration = false;
-					m_cRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = false;
+					m_oRemoteAccessAllowed.ExchangeTextMessagesWithClient = false;
+					m_oRemoteAccessAllowed.RestartClientComputer = false;
+					m_oRemoteAccessAllowed.RunCommandsOnClientComputer = false;
+					m_oRemoteAccessAllowed.TransferFilesToAndfromClientComputer = false;
+					m_oRemoteAccessAllowed.ViewClientComputerConfiguration = false;
+					m_oRemoteAccessAllowed.ViewClientScreenAndControlKeyboardAndMouse = false;
 				}
 			}
 		}

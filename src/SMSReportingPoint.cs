@@ -93,12 +93,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		public TransferProtocols Protocol {
 			get {
 				ManagementObject oRP = m_oSiteSettings.Connection.GetObject(m_sWMIRelPath, m_oSiteSettings.Context);
-				ManagementBaseObject oPortProp = m_oSiteSettings.GetEmbeddedProperty(oRP, "Protocol");
+				ManagementBaseObject oProtocolProp = m_oSiteSettings.GetEmbeddedProperty(oRP, "Protocol");
 				// A missing Protocol property is treated as HTTP, the constructors' default.
-				if (oPortProp == null) 
+				if (oProtocolProp == null) 
 					return TransferProtocols.HTTP;
 				else
-					return ((uint)oPortProp.GetPropertyValue("Value") == 0 ? TransferProtocols.HTTP : TransferProtocols.HTTPS);
+					return ((uint)oProtocolProp.GetPropertyValue("Value") == 0 ? TransferProtocols.HTTP : TransferProtocols.HTTPS);
 			}
 		}
 
@@ -106,11 +106,11 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			get {
 				// Finds the site system role with the same site code and NAL path. Both values are
 				// escaped because they are placed inside quoted query literals.
-				string dQuery = "SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\""
+				string sQuery = "SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\""
 					+ SDKHelper.EscapeWMIString(SiteCode) + "\" AND NALPath=\""
 					+ SDKHelper.EscapeWMIString(m_sNALPath)
 					+ "\" AND RoleName=\"SMS Site System\"";
-				ManagementObjectCollection oResults = m_oSiteSettings.Connection.ExecuteQuery(dQuery, m_oSiteSettings.Context);
+				ManagementObjectCollection oResults = m_oSiteSettings.Connection.ExecuteQuery(sQuery, m_oSiteSettings.Context);
 				// Only the first match is returned. If no row matches, the result is null.
 				foreach (ManagementObject oSiteSystem in oResults)
 					return new SMSSiteSystem(m_oSiteSettings, oSiteSystem);
@@ -142,8 +142,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// </summary>
 		public IEnumerator GetEnumerator() {
 			ArrayList oList = new ArrayList();
-			string dQuery = "SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\"" + SDKHelper.EscapeWMIString(m_oSiteSettings.SiteCode) + "\" AND RoleName=\"SMS Reporting Point\"";
-			ManagementObjectCollection oResults = m_oSiteSettings.Connection.ExecuteQuery(dQuery, m_oSiteSettings.Context);
+			string sQuery = "SELECT * FROM SMS_SCI_SysResUse WHERE SiteCode=\"" + SDKHelper.EscapeWMIString(m_oSiteSettings.SiteCode) + "\" AND RoleName=\"SMS Reporting Point\"";
+			ManagementObjectCollection oResults = m_oSiteSettings.Connection.ExecuteQuery(sQuery, m_oSiteSettings.Context);
 			foreach(ManagementObject oRP in oResults)
 				oList.Add(new SMSReportingPoint(m_oSiteSettings, oRP));
 			return oList.GetEnumerator();

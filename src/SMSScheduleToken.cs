@@ -63,11 +63,11 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		internal SMSScheduleToken() : this(new DateTime(1990, 1, 1, 0,0,0,0), false) {}
 
 		public string GetTokenString() {
-			uint uiMinDuration = (uint)StartTime.Minute;
-			uint uiHourDuration = (uint)StartTime.Hour;
-			uint uiDayDuration = (uint)StartTime.Day;
-			uint uiMonthDuration = (uint)StartTime.Month;
-			uint uiMinTime = (uint)MinuteDuration;
+			uint uiStartMinute = (uint)StartTime.Minute;
+			uint uiStartHour = (uint)StartTime.Hour;
+			uint uiStartDay = (uint)StartTime.Day;
+			uint uiStartMonth = (uint)StartTime.Month;
+			uint uiMinuteDuration = (uint)MinuteDuration;
 
 			// The year is stored in 6 bits as an offset from 1970, so it is clamped to 0..63. A
 			// year before 1970 decodes as 1970 and a year after 2033 decodes as 2033; for example,
@@ -78,19 +78,19 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			else if (StartTime.Year > 2033)
 				uiYear = SMSScheduleToken.MASKBITS_6;
 			else
-				uiYear = (uint)(StartTime.Year - 1970);			// YearDuration
+				uiYear = (uint)(StartTime.Year - 1970);			// Year
 
 
 			// First word layout from high to low bits: minute 26-31, hour 21-25, day 16-20, month
 			// 12-15, year 6-11, minute duration 0-5. For example, minute 30 and hour 10 contribute
 			// 0x78000000 and 0x01400000.
 			uint uiFirstToken = 0;
-			uiFirstToken |= (uiMinDuration  & MASKBITS_6) << 26;	// Minute
-			uiFirstToken |= (uiHourDuration & MASKBITS_5) << 21;	// Hour
-			uiFirstToken |= (uiDayDuration  & MASKBITS_5) << 16;	// Day
-			uiFirstToken |= (uiMonthDuration & MASKBITS_4) << 12;	// Month
+			uiFirstToken |= (uiStartMinute  & MASKBITS_6) << 26;	// Minute
+			uiFirstToken |= (uiStartHour & MASKBITS_5) << 21;	// Hour
+			uiFirstToken |= (uiStartDay  & MASKBITS_5) << 16;	// Day
+			uiFirstToken |= (uiStartMonth & MASKBITS_4) << 12;	// Month
 			uiFirstToken |= (uiYear			& MASKBITS_6) << 6;		// Year			(6 bits)
-			uiFirstToken |= (uiMinTime		& MASKBITS_6);			// MinuteDuration
+			uiFirstToken |= (uiMinuteDuration		& MASKBITS_6);			// MinuteDuration
 			
 			// Values wider than their fields are truncated by the masks, so an hour duration of 33
 			// is stored as 1.

@@ -102,12 +102,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// Any ManagementException inside this block, including the one for a missing entry, is
 			// answered with permissions 0 rather than rethrown.
 			try {
-				string sWql;
+				string sPath;
 				ManagementObject oUserClassPermissions;
 				int iPermissions;
 
-				sWql = "SMS_UserClassPermissions.ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
-				oUserClassPermissions = m_oProvider.Connection.GetObject(sWql);
+				sPath = "SMS_UserClassPermissions.ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
+				oUserClassPermissions = m_oProvider.Connection.GetObject(sPath);
 
 				// Convert.ToInt32 turns a null ClassPermissions value into 0.
 				iPermissions = Convert.ToInt32(oUserClassPermissions.GetPropertyValue("ClassPermissions"));
@@ -124,14 +124,14 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// <remarks>Provides default access security base implementation, modified for each object type</remarks>
 		/// <param name="sUser">The user to remove security on</param>
 		internal void DeleteUserPermissions(string sUser) {
-			string sWql;
+			string sPath;
 
 			// Uses the same ObjectKey and UserName path as GetUserPermissions, so a delete always
 			// addresses the entry a read would find.
-			sWql = "SMS_UserClassPermissions.ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
+			sPath = "SMS_UserClassPermissions.ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
 			// Nothing here catches a failure from DeleteObject, so how a missing entry is reported
 			// depends on that call.
-			m_oProvider.Connection.DeleteObject(sWql, m_oProvider.Context);
+			m_oProvider.Connection.DeleteObject(sPath, m_oProvider.Context);
 		}
 
 		/// <summary>

@@ -114,12 +114,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			// Every ManagementException in this block, including the one for a missing entry, is
 			// answered with permissions 0.
 			try {
-				string sWql;
+				string sPath;
 				ManagementObject oUserInstancePermissions;
 				int iPermissions;
 
-				sWql = "SMS_UserInstancePermissions.InstanceKey=\"" + m_sInstanceKey + "\",ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
-				oUserInstancePermissions = m_oProvider.Connection.GetObject(sWql);
+				sPath = "SMS_UserInstancePermissions.InstanceKey=\"" + m_sInstanceKey + "\",ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
+				oUserInstancePermissions = m_oProvider.Connection.GetObject(sPath);
 
 				// A null InstancePermissions value converts to 0.
 				iPermissions = Convert.ToInt32(oUserInstancePermissions.GetPropertyValue("InstancePermissions"));
@@ -138,12 +138,12 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// <exception cref="System.Management.ManagementException">
 		/// <see cref="IWbemServices.DeleteInstance(string, int, IWbemContext, out IWbemCallResult)" /> </exception>
 		internal void DeleteUserPermissions(string sUser) {
-			string sWql;
+			string sPath;
 
 			// Built exactly like the path in GetUserPermissions, so a delete addresses the same
 			// entry a read would find.
-			sWql = "SMS_UserInstancePermissions.InstanceKey=\"" + m_sInstanceKey + "\",ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
-			m_oProvider.Connection.DeleteObject(sWql, m_oProvider.Context);
+			sPath = "SMS_UserInstancePermissions.InstanceKey=\"" + m_sInstanceKey + "\",ObjectKey=" + (int) m_eObjectKey + ",UserName=\"" + SDKHelper.EscapeWMIString(sUser) + "\"";
+			m_oProvider.Connection.DeleteObject(sPath, m_oProvider.Context);
 		}
 
 		/// <summary>

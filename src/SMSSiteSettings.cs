@@ -306,13 +306,13 @@ namespace Microsoft.SystemsManagementServer.Automation
 			m_sSiteCode = sSiteCode;
 
 			// Find out what server this is
-			ManagementObject SMS_SiteServer = Connection.GetObject("SMS_Site.SiteCode=\"" + EscapeWql(sSiteCode) + "\"");
+			ManagementObject oSite = Connection.GetObject("SMS_Site.SiteCode=\"" + EscapeWql(sSiteCode) + "\"");
 			// After this lookup the constructor clones the provider's context and adds the new
 			// session handle to the clone before calling Refresh, because Refresh and every later
 			// call send Context; the provider's own context is left without the handle. The Type
 			// test then reads SMS_Site after the refresh: 1 gives SecondarySite and any other
 			// value gives PrimarySite.
-			m_sSiteServer = (string)SMS_SiteServer.GetPropertyValue("ServerName");
+			m_sSiteServer = (string)oSite.GetPropertyValue("ServerName");
 
 			// Clone the WMI context so we can use it for other operations.
 			// We will get a session handle and add it to the context to make it "apply" the offline

@@ -81,12 +81,12 @@ namespace Microsoft.SystemsManagementServer.Automation
 			else
 				InventorySchedule = SMSScheduleToken.ReadFromTokenString(sValue);
 
-			uint		iValue				= (uint)m_oSiteSettings.GetEmbeddedProperty(oSCIObject,"Report Options").GetPropertyValue("Value");
+			uint		uiValue				= (uint)m_oSiteSettings.GetEmbeddedProperty(oSCIObject,"Report Options").GetPropertyValue("Value");
 			
 			// Example: a stored 7 sets both flags, and saving then writes 6|1 = 7. A stored 2 also
 			// reads file details as true, and the next save writes 6.
-			ReportFileDetails	= (REPORTDETAILS_FILE & iValue) != 0;
-			ReportProductDetails= (REPORTDETAILS_PRODUCT & iValue) != 0;
+			ReportFileDetails	= (REPORTDETAILS_FILE & uiValue) != 0;
+			ReportProductDetails= (REPORTDETAILS_PRODUCT & uiValue) != 0;
 
 			// The five lists are parallel. The loop below walks saTypes and indexes the others
 			// with the same i, so each must have at least as many entries as saTypes or
@@ -94,8 +94,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			string	[]saTypes	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Inventoriable Types");
 			string	[]saPaths	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Path");
 			string	[]saSubDirs	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Subdirectories");
-			string	[]saIncl	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Exclude");
-			string	[]saXexe	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Exclude Windir and Subfolders");
+			string	[]saExcl	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Exclude");
+			string	[]saExclWindir	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Exclude Windir and Subfolders");
 
 			// Cleared before refilling, so a refresh replaces the rules in the same collection
 			// instance rather than appending to them.
@@ -103,7 +103,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// Flags are compared after ToUpper, so "true" and "TRUE" both read as true and
 			// anything else reads as false.
 			for(int i = 0; i <= saTypes.GetUpperBound(0); i++)
-				m_cInventoriedFileTypes.Add(new SMSInventoriedFileType(saTypes[i],saPaths[i],saSubDirs[i].ToUpper() == "TRUE" ? true : false,saIncl[i].ToUpper() == "TRUE" ? true : false,saXexe[i].ToUpper() == "TRUE" ? true : false));
+				m_cInventoriedFileTypes.Add(new SMSInventoriedFileType(saTypes[i],saPaths[i],saSubDirs[i].ToUpper() == "TRUE" ? true : false,saExcl[i].ToUpper() == "TRUE" ? true : false,saExclWindir[i].ToUpper() == "TRUE" ? true : false));
 
 			string	[]saFiles		= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Collectable Files");
 			string	[]saFilePaths	= m_oSiteSettings.GetEmbeddedRegMultiStringList(oSCIObject,"Collectable File Path");
