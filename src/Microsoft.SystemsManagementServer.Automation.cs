@@ -156,10 +156,10 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// The ports are embedded properties of the management point component; SaveSettings
 			// fetches the same component again before writing.
 			ManagementObject oMPComponent = m_oSiteSettings.SMS_SCI_Component("SMS_MP_CONTROL_MANAGER","SMS Management Point");
-			ManagementBaseObject oPortsList = (ManagementBaseObject)m_oSiteSettings.GetEmbeddedProperty(oMPComponent,"IISPortsList");
+			ManagementBaseObject oPortsList = m_oSiteSettings.GetEmbeddedProperty(oMPComponent,"IISPortsList");
 			// Either embedded property can be absent, which is why both results are tested for
 			// null below.
-			ManagementBaseObject oPortsListDesc = (ManagementBaseObject)m_oSiteSettings.GetEmbeddedProperty(oMPComponent,"IISPortsListDesc");
+			ManagementBaseObject oPortsListDesc = m_oSiteSettings.GetEmbeddedProperty(oMPComponent,"IISPortsListDesc");
 			if (oPortsList != null)
 			{
 				// The numbers arrive as one comma-separated string in Value1, for example
@@ -1311,8 +1311,6 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 			// Create newly created SoftwareConversionRule object
 			ManagementObject oNewRule = m_oProvider.Connection.CreateInstance("SMS_SoftwareConversionRules");
-			// Set conversion type
-			sConversionType = (eRuleType==ConversionRuleTypes.Manufacturer) ? "Manufacturer" : "Product";
 			// ConvertType, NewName and OriginalName are the same three properties the lookup above
 			// matched on.
 			oNewRule.SetPropertyValue("ConvertType",sConversionType);

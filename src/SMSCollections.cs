@@ -135,7 +135,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			ManagementObjectCollection moc = m_oProvider.Connection.ExecuteQuery("SELECT * FROM SMS_Collection");
 			foreach ( ManagementObject mo in moc )
 				oCollections.Add(new SMSCollection(m_oProvider,mo));
-			return oCollections.GetEnumerator(); ;
+			return oCollections.GetEnumerator();
 		}
 	}
 }

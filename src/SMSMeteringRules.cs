@@ -8,7 +8,6 @@
  * through Put, with no separate commit step.
  */
 using System;
-using Microsoft.SystemsManagementServer.Automation;
 using System.Management;
 using System.Collections;
 

@@ -40,7 +40,7 @@ namespace Microsoft.SystemsManagementServer.Automation
  
 
       // Enabled
-      Enabled = ((uint) oSCMND.GetPropertyValue("Flag") == (int) 6);
+      Enabled = ((uint) oSCMND.GetPropertyValue("Flag") == 6);
       
       // DiscoveryType
       string sDiscoveryType = (string) m_oSiteSettings.GetEmbeddedProperty(oSCDND, "Discovery Type").GetPropertyValue("Value1");

@@ -9,7 +9,6 @@
  * on the server.
  */
 using System;
-using Microsoft.SystemsManagementServer.Automation;
 using System.Management;
 using System.Collections;
 
@@ -454,8 +453,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// An unmatched sender string maps to Standard.
 			PreferredAddressType = StringToAddressType((string) oPackage.GetPropertyValue("PreferredAddressType"));
 			IgnoreAddressSchedule = (bool) oPackage.GetPropertyValue("IgnoreAddressSchedule");
-			// The unsigned WMI value goes through int before becoming the enum.
-			Priority = (PackagePriorityLevels) (int) (uint) oPackage.GetPropertyValue("Priority");
+			// The unsigned WMI value is unboxed as uint before it becomes the enum.
+			Priority = (PackagePriorityLevels) (uint) oPackage.GetPropertyValue("Priority");
 
 			MIFFileName = (string) oPackage.GetPropertyValue("MIFFileName");
 			MIFName = (string) oPackage.GetPropertyValue("MIFName");

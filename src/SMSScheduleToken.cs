@@ -148,8 +148,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 
 			switch (uiAlternatePattern) {
 				case 0x1:	{
-					SMSScheduleToken_NonRecurring oToken = new SMSScheduleToken_NonRecurring(dtScheduleStartTime, bIsGMT);
-					oScheduleToken = oToken;
+					oScheduleToken = new SMSScheduleToken_NonRecurring(dtScheduleStartTime, bIsGMT);
 					break;
 				}
 				case 0x2:	{
@@ -170,8 +169,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 						eRecurIntervalType = IntervalTypes.Hours;
 						uiInterval = uiRecurHr;
 					}
-					SMSScheduleToken_RecurInterval oToken = new SMSScheduleToken_RecurInterval(eRecurIntervalType, (int)uiInterval, dtScheduleStartTime, bIsGMT);
-					oScheduleToken = oToken;
+					oScheduleToken = new SMSScheduleToken_RecurInterval(eRecurIntervalType, (int)uiInterval, dtScheduleStartTime, bIsGMT);
 					break;
 				}
 				case 0x3:	{
@@ -181,8 +179,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 					uint uiWeekly_NumWeeks = (uiSecondToken >> 13) & 0x7;
 
 					WeekDays eWeekDay = GetWeekDayFromID(uiWeekly_WeekDay);
-					SMSScheduleToken_RecurWeekly oToken = new SMSScheduleToken_RecurWeekly(eWeekDay, (int)uiWeekly_NumWeeks, dtScheduleStartTime, bIsGMT);
-					oScheduleToken = oToken;
+					oScheduleToken = new SMSScheduleToken_RecurWeekly(eWeekDay, (int)uiWeekly_NumWeeks, dtScheduleStartTime, bIsGMT);
 					break;
 				}
 				case 0x4:	{
@@ -194,8 +191,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 
 					WeekDays eWeekDay = GetWeekDayFromID(uiMonWeekday_WeekDay);
 					WeekOrders eWeekOrder = GetWeekOrderFromID(uiMonWeekday_WeekOrder);
-					SMSScheduleToken_RecurMonthlyByWeekday oToken = new SMSScheduleToken_RecurMonthlyByWeekday(eWeekDay, eWeekOrder, (int)uiMonWeekday_NumMonths, dtScheduleStartTime, bIsGMT);
-					oScheduleToken = oToken;
+					oScheduleToken = new SMSScheduleToken_RecurMonthlyByWeekday(eWeekDay, eWeekOrder, (int)uiMonWeekday_NumMonths, dtScheduleStartTime, bIsGMT);
 					break;
 				}
 				case 0x5:	{
@@ -203,8 +199,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 					uint uiMonDate_MonthDay = (uiSecondToken >> 14) & MASKBITS_5;
 					uint uiMonDate_NumMons = (uiSecondToken >> 10) & MASKBITS_4;
 
-					SMSScheduleToken_RecurMonthlyByDate oToken = new SMSScheduleToken_RecurMonthlyByDate((int)uiMonDate_MonthDay, (int)uiMonDate_NumMons, dtScheduleStartTime, bIsGMT);
-					oScheduleToken = oToken;
+					oScheduleToken = new SMSScheduleToken_RecurMonthlyByDate((int)uiMonDate_MonthDay, (int)uiMonDate_NumMons, dtScheduleStartTime, bIsGMT);
 					break;
 				}
 				default:	
@@ -396,7 +391,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		/// A one-time token needs only its type in bits 19-21, giving 0x00080000.
 		/// </summary>
 		internal override uint EncodeSecondDWORD() {
-			uint uiRecurrencePattern = (uint)SCHED_TOKEN_RECUR_NONE << 19;
+			uint uiRecurrencePattern = SCHED_TOKEN_RECUR_NONE << 19;
 			return uiRecurrencePattern;
 		}
 		public override string ToString() {
@@ -435,7 +430,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			return WithDurations(oWMIToken);
 		}
 		internal override uint EncodeSecondDWORD() {
-			uint uiRecurrencePattern = (uint)SCHED_TOKEN_RECUR_INTERVAL << 19;
+			uint uiRecurrencePattern = SCHED_TOKEN_RECUR_INTERVAL << 19;
 			switch (IntervalType) {
 				// Minutes get 6 bits (0..63), and hours and days get 5 bits (0..31). Larger
 				// intervals are masked, so 70 minutes is stored as 6.
@@ -480,10 +475,10 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		}
 
 		internal override uint EncodeSecondDWORD() {
-			uint uiRecurrencePattern = (uint)SCHED_TOKEN_RECUR_WEEKLY << 19;
+			uint uiRecurrencePattern = SCHED_TOKEN_RECUR_WEEKLY << 19;
 			// For example, Monday (ID 2) every 2 weeks gives 0x00180000 | 0x00020000 | 0x00004000
 			// = 0x001A4000.
-			uiRecurrencePattern |= ((uint)GetIDForWeekDay(WeekDay) & 0x07) << 16;
+			uiRecurrencePattern |= (GetIDForWeekDay(WeekDay) & 0x07) << 16;
 			uiRecurrencePattern |= ((uint)(NumberOfWeeks & 0x07) << 13);
 			return uiRecurrencePattern;
 		}

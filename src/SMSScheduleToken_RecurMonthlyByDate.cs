@@ -101,9 +101,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// Byte 1 = 40 for this type of schedule
 			dwValue2 = 0x00280000;
 			// Byte 2 = Date of the month for this schedule
-			dwValue2 = dwValue2 | ((UInt32) (((int) MonthDay & 0x0001F) << 14));
+			dwValue2 = dwValue2 | ((UInt32) ((MonthDay & 0x0001F) << 14));
 			// Byte 3 = Number of months for this schedule
-			dwValue2 = dwValue2 | ((UInt32) (((int) NumberOfMonths & 0x000F) << 10));
+			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & 0x000F) << 10));
 
 			return dwValue2;
 		}

@@ -122,7 +122,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// Byte 2 = Day of week for this schedule
 			dwValue2 = dwValue2 | ((GetIDForWeekDay(WeekDay) & 0x0007) << 16);
 			// Byte 3 = Number of months for this schedule
-			dwValue2 = dwValue2 | ((UInt32) (((int) NumberOfMonths & 0x000F) << 12));
+			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & 0x000F) << 12));
 			// Byte 4 = WeekOrder for this schedule
 			dwValue2 = dwValue2 | ((GetIDForWeekOrder(WeekOrder) & 0x0007) << 9);
 

@@ -154,14 +154,14 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		{
 			// Shifting 1 left by the position gives the mask for that single bit, e.g. bit 17
 			// gives 131072 and bit 13 gives 8192.
-			int iBitMask = (int) 1 << iBitNumber;
+			int iBitMask = 1 << iBitNumber;
 			// The AND keeps only the tested bit, so the result is either zero or the mask itself.
 			return ((m_iPermissions & iBitMask) > 0);
 		}
 
 		internal void SetBit(int iBitNumber, bool bSet)
 		{
-			int iBitMask = (int) 1 << iBitNumber;
+			int iBitMask = 1 << iBitNumber;
 			// Setting ORs the single-bit mask in; clearing ANDs with its complement, which keeps
 			// every other bit, e.g. clearing bit 1 on 7 leaves 5.
 			if (bSet) m_iPermissions |= iBitMask;

@@ -14,7 +14,6 @@ namespace Microsoft.SystemsManagementServer.Automation
 {
 	using System;
 	using System.Management;
-	using System.IO;
 	using System.Collections;
 	using System.Collections.Specialized;
 
@@ -946,9 +945,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 		{
 			get
 			{
-				// The boxed value must be unboxed as uint before it can become an int and then the
-				// enum; casting the object straight to the enum would throw InvalidCastException.
-				return (SiteStatusValues)(int)(uint)SMS_Site.GetPropertyValue("Status");
+				// The boxed value must be unboxed as uint before it can become the enum; casting the
+				// object straight to the enum would throw InvalidCastException.
+				return (SiteStatusValues)(uint)SMS_Site.GetPropertyValue("Status");
 			}
 		}
 
@@ -1010,8 +1009,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			get
 			{
 				// Read straight from the site definition item on each access.
-				string m_ParentSiteCode = (string)SMS_SCI_SiteDefinition.GetPropertyValue("ParentSiteCode");
-				return m_ParentSiteCode;
+				return (string)SMS_SCI_SiteDefinition.GetPropertyValue("ParentSiteCode");
 
 			}
 			set
@@ -1036,11 +1034,10 @@ namespace Microsoft.SystemsManagementServer.Automation
 			}
 			set
 			{
-				string sName = value;
 				// Writes the SMS_Site instance, not a site control file item, and no AutoCommit
 				// call follows this Put.
 				ManagementObject oObj = SMS_Site;
-				oObj.SetPropertyValue( "SiteName", sName );
+				oObj.SetPropertyValue( "SiteName", value );
 				oObj.Put( new PutOptions(Context) );
 			}
 		}
@@ -1059,10 +1056,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 			}
 			set
 			{
-				string sComment = value;
 				ManagementObject oObj = SMS_SCI_SiteDefinition;
 				// The comment goes in Value1 with Value 0 and an empty Value2.
-				SetEmbeddedProperty(oObj, "Comments", 0, sComment, "");
+				SetEmbeddedProperty(oObj, "Comments", 0, value, "");
 				oObj.Put( new PutOptions(Context) );
 				AutoCommit();
 			}
