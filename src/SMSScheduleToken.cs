@@ -147,11 +147,11 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			SMSScheduleToken oScheduleToken = null;
 
 			switch (uiAlternatePattern) {
-				case 0x1:	{
+				case SCHED_TOKEN_RECUR_NONE:	{
 					oScheduleToken = new SMSScheduleToken_NonRecurring(dtScheduleStartTime, bIsGMT);
 					break;
 				}
-				case 0x2:	{
+				case SCHED_TOKEN_RECUR_INTERVAL:	{
 					// Only one span is encoded, so a non-zero minute span decides the type first,
 					// then hours. If both are zero the token is read as days, even when the day
 					// span is 0. For example, a second word of 0x0011E000 gives type 2 and minute
@@ -172,20 +172,20 @@ namespace Microsoft.SystemsManagementServer.Automation {
 					oScheduleToken = new SMSScheduleToken_RecurInterval(eRecurIntervalType, (int)uiInterval, dtScheduleStartTime, bIsGMT);
 					break;
 				}
-				case 0x3:	{
+				case SCHED_TOKEN_RECUR_WEEKLY:	{
 					// Weekday ID in bits 16-18 and week count in bits 13-15, matching the weekly
 					// encoder, so the week count holds 0..7.
-					uint uiWeekly_WeekDay = (uiSecondToken >> 16) & 0x07;
-					uint uiWeekly_NumWeeks = (uiSecondToken >> 13) & 0x7;
+					uint uiWeekly_WeekDay = (uiSecondToken >> 16) & MASKBITS_3;
+					uint uiWeekly_NumWeeks = (uiSecondToken >> 13) & MASKBITS_3;
 
 					WeekDays eWeekDay = GetWeekDayFromID(uiWeekly_WeekDay);
 					oScheduleToken = new SMSScheduleToken_RecurWeekly(eWeekDay, (int)uiWeekly_NumWeeks, dtScheduleStartTime, bIsGMT);
 					break;
 				}
-				case 0x4:	{
+				case SCHED_TOKEN_RECUR_MONTHLY_BY_WEEKDAY:	{
 					// Weekday in bits 16-18, month count in bits 12-15 and week order in bits
 					// 9-11.
-					uint uiMonWeekday_WeekDay = (uiSecondToken >> 16) & 0x7;
+					uint uiMonWeekday_WeekDay = (uiSecondToken >> 16) & MASKBITS_3;
 					uint uiMonWeekday_NumMonths = (uiSecondToken >> 12) & MASKBITS_4;
 					uint uiMonWeekday_WeekOrder = (uiSecondToken >> 9) & MASKBITS_3;
 
@@ -194,7 +194,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 					oScheduleToken = new SMSScheduleToken_RecurMonthlyByWeekday(eWeekDay, eWeekOrder, (int)uiMonWeekday_NumMonths, dtScheduleStartTime, bIsGMT);
 					break;
 				}
-				case 0x5:	{
+				case SCHED_TOKEN_RECUR_MONTHLY_BY_DATE:	{
 					// Day of month in bits 14-18 and month count in bits 10-13.
 					uint uiMonDate_MonthDay = (uiSecondToken >> 14) & MASKBITS_5;
 					uint uiMonDate_NumMons = (uiSecondToken >> 10) & MASKBITS_4;
@@ -434,9 +434,9 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			switch (IntervalType) {
 				// Minutes get 6 bits (0..63), and hours and days get 5 bits (0..31). Larger
 				// intervals are masked, so 70 minutes is stored as 6.
-				case IntervalTypes.Minutes:	uiRecurrencePattern |= ((uint)(Interval & 0x3f) << 13); break;	// MinuteSpan
-				case IntervalTypes.Hours:	uiRecurrencePattern |= ((uint)(Interval & 0x1f) << 8); break;	// HourSpan
-				case IntervalTypes.Days:	uiRecurrencePattern |= ((uint)(Interval & 0x1f) << 3); break;	// DaySpan
+				case IntervalTypes.Minutes:	uiRecurrencePattern |= ((uint)(Interval & MASKBITS_6) << 13); break;	// MinuteSpan
+				case IntervalTypes.Hours:	uiRecurrencePattern |= ((uint)(Interval & MASKBITS_5) << 8); break;	// HourSpan
+				case IntervalTypes.Days:	uiRecurrencePattern |= ((uint)(Interval & MASKBITS_5) << 3); break;	// DaySpan
 			} 
 			return uiRecurrencePattern;
 		}
@@ -478,8 +478,8 @@ namespace Microsoft.SystemsManagementServer.Automation {
 			uint uiRecurrencePattern = SCHED_TOKEN_RECUR_WEEKLY << 19;
 			// For example, Monday (ID 2) every 2 weeks gives 0x00180000 | 0x00020000 | 0x00004000
 			// = 0x001A4000.
-			uiRecurrencePattern |= (GetIDForWeekDay(WeekDay) & 0x07) << 16;
-			uiRecurrencePattern |= ((uint)(NumberOfWeeks & 0x07) << 13);
+			uiRecurrencePattern |= (GetIDForWeekDay(WeekDay) & MASKBITS_3) << 16;
+			uiRecurrencePattern |= ((uint)(NumberOfWeeks & MASKBITS_3) << 13);
 			return uiRecurrencePattern;
 		}
 		public override string ToString() {

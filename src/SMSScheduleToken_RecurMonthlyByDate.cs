@@ -99,11 +99,11 @@ namespace Microsoft.SystemsManagementServer.Automation
 			UInt32 dwValue2;
 
 			// Byte 1 = 40 for this type of schedule
-			dwValue2 = 0x00280000;
+			dwValue2 = SCHED_TOKEN_RECUR_MONTHLY_BY_DATE << 19;
 			// Byte 2 = Date of the month for this schedule
-			dwValue2 = dwValue2 | ((UInt32) ((MonthDay & 0x0001F) << 14));
+			dwValue2 = dwValue2 | ((UInt32) ((MonthDay & MASKBITS_5) << 14));
 			// Byte 3 = Number of months for this schedule
-			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & 0x000F) << 10));
+			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & MASKBITS_4) << 10));
 
 			return dwValue2;
 		}

@@ -118,13 +118,13 @@ namespace Microsoft.SystemsManagementServer.Automation
 			UInt32 dwValue2;
 
 			// Byte 1 = 32 for this type of schedule
-			dwValue2 = 0x00200000;
+			dwValue2 = SCHED_TOKEN_RECUR_MONTHLY_BY_WEEKDAY << 19;
 			// Byte 2 = Day of week for this schedule
-			dwValue2 = dwValue2 | ((GetIDForWeekDay(WeekDay) & 0x0007) << 16);
+			dwValue2 = dwValue2 | ((GetIDForWeekDay(WeekDay) & MASKBITS_3) << 16);
 			// Byte 3 = Number of months for this schedule
-			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & 0x000F) << 12));
+			dwValue2 = dwValue2 | ((UInt32) ((NumberOfMonths & MASKBITS_4) << 12));
 			// Byte 4 = WeekOrder for this schedule
-			dwValue2 = dwValue2 | ((GetIDForWeekOrder(WeekOrder) & 0x0007) << 9);
+			dwValue2 = dwValue2 | ((GetIDForWeekOrder(WeekOrder) & MASKBITS_3) << 9);
 
 			return dwValue2;
 		}
